@@ -7,7 +7,7 @@ using System.IO;
 using System.Net;
 using System.Text;
 using System.Threading.Tasks;
-using System.Windows;
+using System.Windows.Forms;
 
 namespace touch
 {
@@ -428,7 +428,7 @@ namespace touch
             }
             catch (Exception e)
             {
-                System.Windows.MessageBox.Show(e.Message);
+                System.Windows.Forms.MessageBox.Show(e.Message);
             }
             return dt;
         }

@@ -10,7 +10,6 @@ using System.Threading.Tasks;
 using System.Timers;
 using System.Web;
 using System.Windows.Forms;
-using touch.Model;
 using touch.tools;
 
 
@@ -148,7 +147,6 @@ namespace touch
             ucBagNumber.InputText = await Commons.nextCode("包号");
         }
 
-        private static System.Timers.Timer timer;
         internal void GetTimerStart()
         {
 

@@ -8,15 +8,9 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.Windows.Forms;
 using System.Web.UI.WebControls;
-using HZH_Controls.Controls.VirtualKeyboard;
 using System.Runtime.Remoting.Contexts;
 using System.Threading.Tasks;
-using Result = touch.Commons.Result;
-using ini = touch.Commons.ini;
-using drametia = touch.Commons.drametia;
 using Size = System.Drawing.Size;
-using HZH_Controls.Controls.NavigationBar;
-using touch.print;
 using touch.tools;
 
 namespace touch
@@ -483,7 +477,7 @@ namespace touch
                 }
             }
         }
-        private async void bagQuery()
+        protected async void bagQuery()
         {
             var result = await Commons.queryCheckbyBag(Convert.ToString(ucBillCode.Tag),ucBagNumber.InputText,ucProductionSN.InputText,"","", ini.readIni("menchineId", "%"));
             if (result.code == "0")
@@ -706,7 +700,7 @@ namespace touch
             {
                var r= await Commons.downloadPrintTemplate(Convert.ToInt32(ucItem8.Tag),"ITEM" );
                 if (r.code == "0") {
-                    ini.writeIni("garrezo", "PrintTemplate-check", (string)r.data);
+                    ini.writeIni("批发管家", "PrintTemplate-check", (string)r.data);
                     this.ucOncount.Tag = 0;
                     this.ucRollRemark.Text = "下载面料模版成功,请选择打印模板";
                     this.getLocalFiles();
@@ -722,7 +716,7 @@ namespace touch
               var  r = await Commons.downloadPrintTemplate(Convert.ToInt32(labBillId.Tag),"BILL" );
                 if (r.code == "0")
                 {
-                    ini.writeIni("garrezo", "PrintTemplate-check", (string)r.data);
+                    ini.writeIni("批发管家", "PrintTemplate-check", (string)r.data);
                     this.ucOncount.Tag = 0;
                     this.ucRollRemark.Text = "下载订单模版成功,请选择打印模板";
                     this.getLocalFiles();

@@ -20,11 +20,10 @@ namespace touch
 {
     public partial class Fenbao : FrmWithTitle
     {
-        public static Fenbao Instance;
         fzerpSP SP = new fzerpSP();
-        IniFile ini = new IniFile("./touch.ini");
-        private Point m_lastPoint;
-        private Point m_lastMPoint;
+        protected IniFile ini = new IniFile("./touch.ini");
+        protected Point m_lastPoint;
+        protected Point m_lastMPoint;
         List<object> checkDetailList = new List<object>();
         object thisLock = new object();
         private GridppReport Report = new GridppReport();
@@ -33,11 +32,11 @@ namespace touch
         FrmConform conform = new FrmConform();
         private ICodeCompiler comp = new CSharpCodeProvider().CreateCompiler();
         private CompilerParameters cp = new CompilerParameters();
-        private int ucPanelBugs_left = 0;
-        private int ucPanelBugs_width = 0;
-        private System.ComponentModel.IContainer components = null;
+        protected int ucPanelBugs_left = 0;
+        protected int ucPanelBugs_width = 0;
+        protected System.ComponentModel.IContainer components = null;
 
-        private UCRollText ucRollRemark;
+        protected UCRollText ucRollRemark;
         private TabControl tabControl1;
         private TabPage tabPage1;
         private Panel panelSimple;
@@ -65,7 +64,7 @@ namespace touch
         private UCBtnExt ucBtnExt5;
         private UCBtnExt ucBtnExt6;
         private UCDropDownBtn ucPrintBtn2;
-        private Panel panelMain;
+        protected Panel panelMain;
         private Button button2;
         private UCTextBoxEx ucPatchCount;
         private UCTextBoxEx ucBagNumber;
@@ -83,14 +82,14 @@ namespace touch
         private UCTextBoxEx ucUserCode;
         private UCTextBoxEx ucCheckCode;
         private Button cancelPositonBtn;
-        private UCComboxGrid ucBillCode;
-        private UCComboxGrid ucItem8;
+        protected UCComboxGrid ucBillCode;
+        protected UCComboxGrid ucItem8;
         private UCTextBoxEx ucItem13;
         private UCTextBoxEx ucItem12;
         private UCTextBoxEx ucItem6;
         private UCTextBoxEx ucItem4;
         public UCNumTextBox ucPrintNum;
-        private UCTextBoxEx ucBagMachine;
+        protected UCTextBoxEx ucBagMachine;
         private UCTextBoxEx ucBagRemark;
         private UCTextBoxEx ucBagweight;
         public UCNumTextBox ucNumTextBox1;
@@ -135,21 +134,21 @@ namespace touch
         private DataGridViewTextBoxColumn dataGridViewTextBoxColumn5;
         private DataGridViewTextBoxColumn dataGridViewTextBoxColumn6;
         private DataGridViewTextBoxColumn dataGridViewTextBoxColumn8;
-        private FzerpDatagrid bagGrid;
+        protected FzerpDatagrid bagGrid;
         private DataGridViewTextBoxColumn dataGridViewTextBoxColumn1;
         private DataGridViewTextBoxColumn dataGridViewTextBoxColumn2;
         private DataGridViewTextBoxColumn dataGridViewTextBoxColumn10;
         private DataGridViewTextBoxColumn dataGridViewTextBoxColumn11;
         private DataGridViewTextBoxColumn dataGridViewTextBoxColumn12;
-        private UCComboxGrid ucBillDetail;
+        protected UCComboxGrid ucBillDetail;
         private Button button3;
         private Button button4;
         private Button button5;
         private UCArrow ucBtnFinish;
-        private UCPanelTitle ucPanelBugs;
+        protected UCPanelTitle ucPanelBugs;
         private UCKeyBorderNum4 ucKeyBorderNum41;
-        private UCPanelTitle ucSelPanel;
-        private CheckBox selPanelCheck;
+        protected UCPanelTitle ucSelPanel;
+        protected CheckBox selPanelCheck;
         private Panel ucPanelBugs2;
         private Panel ucSelPanel2;
         private Button butLianxu;
@@ -246,15 +245,15 @@ namespace touch
         }
         private readonly object m_lock_obj_of_back_fn_queue = new object();
         private Queue<TBackFn> m_back_fn_queue = new Queue<TBackFn>();
-        private Thread m_back_thread = null;
+        protected Thread m_back_thread = null;
 
-        private bool m_is_loading = true;
-        FrmTestLoading frmLoading = new FrmTestLoading();
+        protected bool m_is_loading = true;
+        protected FrmTestLoading frmLoading = new FrmTestLoading();
         /// <summary>
         /// Worker loop for jobs queued by runInBackground. It never returns, so the thread running
         /// it lives for the whole process.
         /// </summary>
-        private void backThreadFunc()
+        protected void backThreadFunc()
         {
             // Idle poll interval in milliseconds: the loop sleeps 100 ms after every pass,
             // including passes that ran a job, so queued jobs start at least 100 ms apart.

@@ -14,7 +14,7 @@ namespace touch
     using System.Windows.Forms;
     using touch.tools;
 
-    public partial class Form1 : FrmWithTitle
+    public partial class Form1 : Fenbao
     {
         private void button2_Click(object sender, EventArgs e)
         {
