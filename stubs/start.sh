@@ -6,6 +6,7 @@
 set -e
 root=$(cd "$(dirname "$0")/.." && pwd)
 dir=/tmp/touch-devices
+pkill -f "$dir/" 2>/dev/null || true
 mkdir -p "$dir"
 gcc -shared -fPIC -o "$dir/libmodemlines.so" "$root/stubs/devices/modemlines.c" -ldl
 rm -f "$dir/backend.db"

@@ -155,10 +155,10 @@ namespace touch.Tests
             return false;
         }
 
-        public static T Dialog<T>() where T : Form
+        public static T Dialog<T>(Func<T, bool> which = null) where T : Form
         {
             T dialog = null;
-            Assert.True(WaitFor(() => (dialog = Application.OpenForms.OfType<T>().FirstOrDefault(f => f.Visible)) != null), typeof(T).Name + " did not open");
+            Assert.True(WaitFor(() => (dialog = Application.OpenForms.OfType<T>().FirstOrDefault(f => f.Visible && (which == null || which(f)))) != null), typeof(T).Name + " did not open");
             return dialog;
         }
 

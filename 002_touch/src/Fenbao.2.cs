@@ -388,6 +388,7 @@ namespace touch
         }
         private void getCommData(string s)
         {
+            string reply = s;
             string comType = ini.readIni("InputMode", "1");
             string format = ini.readIni("dispFormat", "0.00");
             double bili1 = Convert.ToDouble(ini.readIni("biliA", "1"));
@@ -624,7 +625,7 @@ namespace touch
             }
             // A counter reply that carries "-PRINT" saves and prints without asking the user for
             // confirmation.
-            if (s.Contains("-PRINT"))
+            if (reply.Contains("-PRINT"))
             {
                 PrintNoConfirm(null, null, false);
             }

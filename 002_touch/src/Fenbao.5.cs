@@ -25,8 +25,9 @@ namespace touch
             this.ucBtnUp = Btn("ucBtnUp", "上卷", 850, 20, 110);
             this.ucBtnDown = Btn("ucBtnDown", "下卷", 970, 20, 110);
             this.ucBtnExt7 = Btn("ucBtnExt7", "换卷", 1090, 20, 110);
-            this.ucRollRemark = new UCRollText { Name = "ucRollRemark", Location = new Point(1215, 20), Size = new Size(690, 60), Font = new Font("Microsoft YaHei", 14F), ForeColor = Color.FromArgb(255, 77, 59), Text = "新增" };
-            this.panelTop.Controls.AddRange(new Control[] { this.ucOncount, this.labText, this.ucCutCount, this.label5, this.ucBtnClear, this.ucBtnUp, this.ucBtnDown, this.ucBtnExt7, this.ucRollRemark });
+            this.ucRollRemark = new UCRollText { Name = "ucRollRemark", Location = new Point(1215, 5), Size = new Size(690, 50), Font = new Font("Microsoft YaHei", 14F), ForeColor = Color.FromArgb(255, 77, 59), Text = "新增" };
+            this.labMsg = new Label { Name = "labMsg", Location = new Point(1215, 60), Size = new Size(690, 30) };
+            this.panelTop.Controls.AddRange(new Control[] { this.labMsg, this.ucOncount, this.labText, this.ucCutCount, this.label5, this.ucBtnClear, this.ucBtnUp, this.ucBtnDown, this.ucBtnExt7, this.ucRollRemark });
 
             // the input fields of a roll; their places can be moved (F10) and saved (button2)
             this.panelMain = new Panel { Name = "panelMain", Dock = DockStyle.Left, Width = 527, AutoScroll = true, BackColor = Color.FromArgb(247, 247, 247) };

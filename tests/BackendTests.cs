@@ -1,0 +1,266 @@
+using HZH_Controls.Controls;
+using HZH_Controls.Forms;
+using Newtonsoft.Json.Linq;
+using System;
+using System.Linq;
+using System.Windows.Forms;
+using Xunit;
+
+namespace touch.Tests
+{
+    /// <summary>Jobs that go through the back-end stand-in.</summary>
+    [Collection("form")]
+    public class BackendTests
+    {
+        public BackendTests(FormFixture fixture)
+        {
+            UI.Form = fixture.Form;
+        }
+
+        static string Text(string name)
+        {
+            return UI.On(() => UI.Ctl<UCTextBoxEx>(name).InputText);
+        }
+
+        static object ShownId()
+        {
+            return UI.On(() => UI.Ctl<UCLEDNums>("ucOncount").Tag);
+        }
+
+        [Fact]
+        public void Choosing_an_order_fills_its_fields_loads_its_lines_and_chooses_the_first()
+        {
+            UI.ChooseOrder();
+            var bill = UI.Ctl<UCComboxGrid>("ucBillCode");
+            Assert.Equal("DD20261201/恒达纺织", UI.On(() => bill.TextValue));
+            Assert.Equal("DD20261201", UI.On(() => bill.Tag));
+            Assert.Equal(2, UI.On(() => UI.Ctl<UCComboxGrid>("ucBillDetail").GridDataSource.Count));
+            Assert.Equal("全棉府绸", UI.On(() => UI.Ctl<UCComboxGrid>("ucItem8").TextValue));
+            Assert.Equal(new[] { "恒达纺织", "本白", "G2612-01", "K-2301", "150", "120" },
+                new[] { Text("ucItem10"), Text("ucItem9"), Text("ucJarno"), Text("ucItem2"), Text("ucItem7"), Text("ucItem1") });
+            Assert.Equal("送检数量:3000/20/360/ 备注:先检本白", UI.On(() => UI.Ctl<Label>("labMsg").Text));
+        }
+
+        [Fact]
+        public void Choosing_an_item_fills_its_fields()
+        {
+            UI.Choose("ucItem8", "弹力");
+            Assert.True(UI.WaitFor(() => Text("ucItem9") == "黑色"), "line 48");
+            Assert.Equal(new[] { "K-2303", "210", "135", "6900000010031" }, new[] { Text("ucItem2"), Text("ucItem1"), Text("ucItem7"), Text("ucItem11") });
+            Assert.Equal("MADLB", UI.On(() => UI.Ctl<UCComboxGrid>("ucBillCode").TextValue));
+            Assert.Equal(3L, UI.On(() => UI.Ctl<UCComboxGrid>("ucItem8").Tag));
+        }
+
+        [Fact]
+        public void Saving_a_roll_sends_it_with_its_defects_shows_its_id_and_clears_and_the_next_piece_number_comes()
+        {
+            UI.ChooseOrder();
+            int piece = int.Parse(Text("ucCheckCode"));
+            int id = 0;
+            StartTests.WithoutPolling(() =>
+            {
+                UI.On(() => { UI.Ctl<UCLEDNums>("ucOncount").Value = "25.5"; UI.Ctl<UCLEDNums>("ucCutCount").Value = "3.2"; });
+                StartTests.AddDefect("破洞", "2");
+                UI.Click(UI.Ctl<UCBtnExt>("ucBtnExt1"));
+                id = UI.Confirm();
+            });
+            Assert.Contains(";数量:25.5;重量:3.2)", UI.On(() => UI.Ctl<UCRollText>("ucRollRemark").Text));
+            Assert.True(UI.WaitFor(() => UI.Ctl<UCComboxGrid>("ucBillCode").TextValue == "" && UI.Ctl<DataGridView>("checkDetailGrid1").Rows.Count == 1), "line 68");
+            Assert.True(UI.WaitFor(() => UI.Ctl<DataGridView>("bagGrid").Rows.Cast<DataGridViewRow>().Any(r => r.Cells[0].Value is JValue && Convert.ToInt32(((JValue)r.Cells[0].Value).Value) == id)), "line 69");
+
+            Result saved = Commons.getCheck(id.ToString()).Result;
+            Assert.Equal(25.5, (double)saved.data["oncount"]);
+            Assert.Equal("DD20261201", (string)saved.data["billCode"]);
+            Assert.Equal(piece.ToString("00"), (string)saved.data["checkCode"]);
+            Assert.Equal("破洞", (string)Commons.getCheckDetail(id.ToString()).Result.data[0]["bugname"]);
+            UI.ChooseOrder();
+            Assert.True(UI.WaitFor(() => Text("ucCheckCode") == (piece + 1).ToString("00")), "line 77");
+        }
+
+        /// <summary>Saves a roll of the first order line and gives its id; the form is cleared after.</summary>
+        internal static int SaveRoll(string length)
+        {
+            UI.ChooseOrder();
+            int id = 0;
+            StartTests.WithoutPolling(() =>
+            {
+                UI.On(() => UI.Ctl<UCLEDNums>("ucOncount").Value = length);
+                UI.Click(UI.Ctl<UCBtnExt>("ucBtnExt1"));
+                id = UI.Confirm();
+            });
+            Assert.True(UI.WaitFor(() => UI.Ctl<UCComboxGrid>("ucBillCode").TextValue == ""), "line 91");
+            return id;
+        }
+
+        static void Open(string gridName, int id)
+        {
+            var grid = UI.Ctl<DataGridView>(gridName);
+            Assert.True(UI.WaitFor(() => grid.Rows.Cast<DataGridViewRow>().Any(r => r.Cells[0].Value is JValue && Convert.ToInt32(((JValue)r.Cells[0].Value).Value) == id)), "line 98");
+            UI.On(() =>
+            {
+                grid.ClearSelection();
+                grid.Rows.Cast<DataGridViewRow>().First(r => r.Cells[0].Value is JValue && Convert.ToInt32(((JValue)r.Cells[0].Value).Value) == id).Selected = true;
+            });
+        }
+
+        static void Query(string id)
+        {
+            UI.On(() => { UI.Ctl<TabControl>("tabControl1").SelectedIndex = 1; UI.Ctl<UCTextBoxEx>("queId").InputText = id; });
+            UI.Click(UI.Ctl<Button>("butQuery"));
+            Assert.True(UI.WaitFor(() => UI.Ctl<DataGridView>("checkGrid").Rows.Cast<DataGridViewRow>().Count(r => !r.IsNewRow) == 1), "line 110");
+        }
+
+        [Fact]
+        public void Up_down_and_change_roll_browse_the_records_and_either_list_opens_one_and_prints_it_again()
+        {
+            int first = SaveRoll("11"), second = SaveRoll("12");
+            var remark = UI.Ctl<UCRollText>("ucRollRemark");
+            UI.Click(UI.Ctl<UCBtnExt>("ucBtnUp"));
+            Assert.True(UI.WaitFor(() => Equals(ShownId(), second) && remark.Text == "查看/修改唛头"), "line 119");
+            Assert.False(UI.Get<System.Timers.Timer>(UI.Form, "timer").Enabled);
+            UI.Click(UI.Ctl<UCBtnExt>("ucBtnUp"));
+            Assert.True(UI.WaitFor(() => Equals(ShownId(), first) && UI.Ctl<UCLEDNums>("ucOncount").Value == "11"), "line 122");
+            UI.Click(UI.Ctl<UCBtnExt>("ucBtnDown"));
+            Assert.True(UI.WaitFor(() => Equals(ShownId(), second)), "step 1");
+            UI.Click(UI.Ctl<UCBtnExt>("ucBtnDown"));
+            Assert.True(UI.WaitFor(() => Equals(ShownId(), 0) && remark.Text == "新增"), "line 126");
+            Assert.True(UI.Get<System.Timers.Timer>(UI.Form, "timer").Enabled);
+
+            Open("bagGrid", first);
+            UI.Raise(UI.Ctl<DataGridView>("bagGrid"), "DoubleClick");
+            Assert.True(UI.WaitFor(() => Equals(ShownId(), first) && UI.Ctl<TabControl>("tabControl1").SelectedIndex == 0), "line 131");
+            UI.Click(UI.Ctl<UCBtnExt>("ucBtnExt7"));
+            Assert.True(UI.WaitFor(() => Equals(ShownId(), 0) && remark.Text == "新增"), "line 133");
+
+            Query(second.ToString());
+            Open("checkGrid", second);
+            UI.Raise(UI.Ctl<DataGridView>("checkGrid"), "DoubleClick");
+            Assert.True(UI.WaitFor(() => Equals(ShownId(), second)), "line 138");
+
+            Open("bagGrid", first);
+            UI.Click(UI.Ctl<Button>("button5"));
+            UI.Answer(UI.Dialog<FrmConform>(), DialogResult.OK);
+            Assert.True(UI.WaitFor(() => PrintTests.Printed().Contains("id=" + first + ";")), "step 2");
+        }
+
+        [Fact]
+        public void The_shown_record_and_the_chosen_rows_of_either_list_are_deleted()
+        {
+            int shown = SaveRoll("21"), inBag = SaveRoll("22"), queried = SaveRoll("23");
+            Open("bagGrid", shown);
+            UI.Raise(UI.Ctl<DataGridView>("bagGrid"), "DoubleClick");
+            Assert.True(UI.WaitFor(() => Equals(ShownId(), shown)), "line 152");
+            UI.Click(UI.Ctl<UCBtnExt>("ucBtnExt2"));
+            Assert.True(UI.WaitFor(() => UI.Ctl<UCRollText>("ucRollRemark").Text == "删除成功"), "line 154");
+            Assert.Equal("-1", Commons.getCheck(shown.ToString()).Result.code);
+
+            Open("bagGrid", inBag);
+            UI.Click(UI.Ctl<Button>("butBag"));
+            UI.Answer(UI.Dialog<FrmDialog>(), DialogResult.OK);
+            Assert.True(UI.WaitFor(() => Commons.getCheck(inBag.ToString()).Result.code == "-1"), "line 160");
+
+            Query(queried.ToString());
+            Open("checkGrid", queried);
+            UI.Click(UI.Ctl<Button>("butDelete"));
+            UI.Answer(UI.Dialog<FrmDialog>(), DialogResult.OK);
+            Assert.True(UI.WaitFor(() => Commons.getCheck(queried.ToString()).Result.code == "-1"), "line 166");
+            Assert.Equal(0, UI.On(() => UI.Ctl<DataGridView>("checkGrid").Rows.Cast<DataGridViewRow>().Count(r => !r.IsNewRow)));
+        }
+
+        [Fact]
+        public void The_query_page_finds_records_by_order_jar_id_item_and_dates_with_totals()
+        {
+            int id = SaveRoll("31.5");
+            UI.On(() =>
+            {
+                UI.Ctl<UCTextBoxEx>("queBillcode").InputText = "DD20261201";
+                UI.Ctl<UCTextBoxEx>("queJarno").InputText = "G2612-01";
+                UI.Ctl<UCTextBoxEx>("queItemname").InputText = "府绸";
+            });
+            Query(id.ToString());
+            Assert.Equal("合计：31.5/1", UI.On(() => UI.Ctl<Label>("labSum").Text));
+            UI.On(() => UI.Ctl<DateTimePicker>("bDate").Value = DateTime.Now.AddDays(1));
+            UI.Click(UI.Ctl<Button>("butQuery"));
+            Assert.True(UI.WaitFor(() => UI.Ctl<Label>("labSum").Text == "合计：0/0"), "line 184");
+            UI.On(() =>
+            {
+                UI.Ctl<DateTimePicker>("bDate").Value = DateTime.Now;
+                foreach (string name in new[] { "queBillcode", "queJarno", "queItemname", "queId" })
+                    UI.Ctl<UCTextBoxEx>(name).InputText = "";
+            });
+        }
+
+        [Fact]
+        public void Scanning_a_label_id_or_its_url_fills_the_form_and_an_unknown_one_is_reported()
+        {
+            int id = SaveRoll("41");
+            var machine = UI.Ctl<UCTextBoxEx>("ucBagMachine");
+            UI.On(() => machine.InputText = id.ToString());
+            UI.Raise(machine, "SearchClick");
+            Assert.True(UI.WaitFor(() => Equals(ShownId(), id.ToString()) && UI.Ctl<UCComboxGrid>("ucItem8").TextValue == "全棉府绸"), "line 200");
+            Assert.Equal("DD20261201", UI.On(() => UI.Ctl<UCComboxGrid>("ucBillCode").TextValue));
+            Assert.Equal("G2612-01", Text("ucProductionSN"));
+
+            UI.Click(UI.Ctl<UCBtnExt>("ucBtnClear"));
+            Assert.True(UI.WaitFor(() => Equals(ShownId(), 0) && Text("ucProductionSN") == ""), "line 205");
+            UI.On(() => machine.InputText = "http://127.0.0.1/label?id=" + id);
+            UI.On(() => UI.Invoke(machine.txtInput, "OnKeyDown", new KeyEventArgs(Keys.Return)));
+            Assert.True(UI.WaitFor(() => Equals(ShownId(), id.ToString()) && machine.InputText == id.ToString() && Text("ucProductionSN") == "G2612-01"), "line 208");
+
+            UI.On(() => machine.InputText = "999");
+            UI.Raise(machine, "SearchClick");
+            UI.Answer(UI.Dialog<Form>(f => f.Text == "没有找到这个条码"), DialogResult.OK);
+        }
+
+        [Fact]
+        public void Finishing_a_batch_marks_it_done_and_prints_its_list()
+        {
+            int id = SaveRoll("51");
+            UI.ChooseOrder();
+            Assert.True(UI.WaitFor(() => UI.Ctl<DataGridView>("bagGrid").Rows.Count > 1), "line 220");
+            int printed = PrintTests.Printed().Length;
+            UI.Click(UI.Ctl<UCBtnExt>("ucBtnFinish"));
+            Assert.True(UI.WaitFor(() => UI.Ctl<UCRollText>("ucRollRemark").Text == "本缸已经完成"), "line 223");
+            Assert.True(UI.WaitFor(() => PrintTests.Printed().Substring(printed).Contains("=== 清单")), "line 224");
+            Assert.Contains("id=" + id + ";", PrintTests.Printed().Substring(printed));
+        }
+
+        [Fact]
+        public void New_jar_and_bag_numbers_come_from_the_back_end_and_refresh_the_roll_list()
+        {
+            UI.Click(UI.Ctl<UCBtnExt>("ucBtnClear"));
+            var jar = UI.Ctl<UCTextBoxEx>("ucProductionSN");
+            UI.Raise(jar, "SearchClick");
+            Assert.True(UI.WaitFor(() => jar.InputText != ""), "line 234");
+            int first = int.Parse(Text("ucProductionSN"));
+            UI.Raise(jar, "SearchClick");
+            Assert.True(UI.WaitFor(() => jar.InputText == (first + 1).ToString()), "line 237");
+            Assert.True(UI.WaitFor(() => UI.Ctl<Label>("labBag").Text == "合计：0/0/0"), "line 238");
+            var bag = UI.Ctl<UCTextBoxEx>("ucBagNumber");
+            UI.Raise(bag, "SearchClick");
+            Assert.True(UI.WaitFor(() => bag.InputText != "" && int.Parse(bag.InputText) > 500), "line 241");
+        }
+
+        [Fact]
+        public void The_right_password_opens_the_settings_that_save_touch_ini_and_a_wrong_one_does_not()
+        {
+            UI.Click(UI.Ctl<UCBtnExt>("ucBtnExt5"));
+            FrmPass pass = UI.Dialog<FrmPass>();
+            UI.On(() => UI.Get<TextBox>(pass, "txtPass").Text = "1234");
+            UI.Answer(pass, DialogResult.OK);
+            UI.Answer(UI.Dialog<Form>(f => f.Text == "报错？"), DialogResult.OK);
+            Assert.False(UI.On(() => Application.OpenForms.OfType<FrmSetting>().Any()));
+
+            UI.Click(UI.Ctl<UCBtnExt>("ucBtnExt5"));
+            pass = UI.Dialog<FrmPass>();
+            UI.On(() => UI.Get<TextBox>(pass, "txtPass").Text = "8888");
+            UI.Answer(pass, DialogResult.OK);
+            FrmSetting setting = UI.Dialog<FrmSetting>();
+            var grid = UI.Get<DataGridView>(setting, "grid");
+            UI.On(() => grid.Rows.Cast<DataGridViewRow>().Single(r => (string)r.Cells[0].Value == "pages").Cells[1].Value = "2");
+            UI.On(() => UI.Invoke(setting, "save_Click", null, EventArgs.Empty));
+            Assert.Equal("2", UI.Ini("pages"));
+            UI.SetIni("pages", "1");
+        }
+    }
+}
