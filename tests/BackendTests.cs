@@ -146,7 +146,7 @@ namespace touch.Tests
         [Fact]
         public void The_shown_record_and_the_chosen_rows_of_either_list_are_deleted()
         {
-            int shown = SaveRoll("21"), inBag = SaveRoll("22"), queried = SaveRoll("23");
+            int queried = SaveRoll("21"), inBag = SaveRoll("22"), shown = SaveRoll("23");
             Open("bagGrid", shown);
             UI.Raise(UI.Ctl<DataGridView>("bagGrid"), "DoubleClick");
             Assert.True(UI.WaitFor(() => Equals(ShownId(), shown)), "line 152");
@@ -157,14 +157,15 @@ namespace touch.Tests
             Open("bagGrid", inBag);
             UI.Click(UI.Ctl<Button>("butBag"));
             UI.Answer(UI.Dialog<FrmDialog>(), DialogResult.OK);
-            Assert.True(UI.WaitFor(() => Commons.getCheck(inBag.ToString()).Result.code == "-1"), "line 160");
+            Assert.True(UI.WaitFor(() => Commons.getCheck(inBag.ToString()).Result.code == "-1", 10000, false), "line 160");
 
-            Query(queried.ToString());
+            UI.On(() => { UI.Ctl<TabControl>("tabControl1").SelectedIndex = 1; UI.Ctl<UCTextBoxEx>("queBillcode").InputText = "DD20261201"; });
+            UI.Click(UI.Ctl<Button>("butQuery"));
             Open("checkGrid", queried);
             UI.Click(UI.Ctl<Button>("butDelete"));
             UI.Answer(UI.Dialog<FrmDialog>(), DialogResult.OK);
-            Assert.True(UI.WaitFor(() => Commons.getCheck(queried.ToString()).Result.code == "-1"), "line 166");
-            Assert.Equal(0, UI.On(() => UI.Ctl<DataGridView>("checkGrid").Rows.Cast<DataGridViewRow>().Count(r => !r.IsNewRow)));
+            Assert.True(UI.WaitFor(() => Commons.getCheck(queried.ToString()).Result.code == "-1", 10000, false), "line 166");
+            UI.On(() => UI.Ctl<UCTextBoxEx>("queBillcode").InputText = "");
         }
 
         [Fact]

@@ -138,13 +138,14 @@ namespace touch.Tests
             throw new MissingFieldException(name);
         }
 
-        public static bool WaitFor(Func<bool> condition, int timeout = 10000)
+        /// <summary>Waits for condition, read on the UI thread unless onUi is false (a call to the back-end must not block it).</summary>
+        public static bool WaitFor(Func<bool> condition, int timeout = 10000, bool onUi = true)
         {
             for (int waited = 0; waited < timeout; waited += 50)
             {
                 try
                 {
-                    if (Form == null ? condition() : On(condition))
+                    if (Form == null || !onUi ? condition() : On(condition))
                         return true;
                 }
                 catch (Exception)

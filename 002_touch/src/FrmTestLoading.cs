@@ -21,17 +21,34 @@ namespace touch
             Controls.Add(progress);
         }
 
+        private string progressText = "";
+        private int progressPercent;
+
+        /// <summary>Keeps the latest progress and shows it on the form's own thread once it has a window.</summary>
         protected override void ShowProgress(string text, int percent)
         {
-            Action show = () =>
+            progressText = text;
+            progressPercent = Math.Max(0, Math.Min(100, percent));
+            try
             {
-                labMsg.Text = text;
-                progress.Value = Math.Max(0, Math.Min(100, percent));
-            };
-            if (IsHandleCreated && InvokeRequired)
-                BeginInvoke(show);
-            else
-                show();
+                if (IsHandleCreated)
+                    BeginInvoke(new Action(applyProgress));
+            }
+            catch (InvalidOperationException)
+            {
+            }
+        }
+
+        protected override void OnHandleCreated(EventArgs e)
+        {
+            base.OnHandleCreated(e);
+            applyProgress();
+        }
+
+        private void applyProgress()
+        {
+            labMsg.Text = progressText;
+            progress.Value = progressPercent;
         }
 
         /// <summary>
