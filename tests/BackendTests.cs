@@ -103,11 +103,12 @@ namespace touch.Tests
             });
         }
 
-        static void Query(string id)
+        static void Query(int id)
         {
-            UI.On(() => { UI.Ctl<TabControl>("tabControl1").SelectedIndex = 1; UI.Ctl<UCTextBoxEx>("queId").InputText = id; });
+            UI.On(() => { UI.Ctl<TabControl>("tabControl1").SelectedIndex = 1; UI.Ctl<UCTextBoxEx>("queId").InputText = id.ToString(); });
             UI.Click(UI.Ctl<Button>("butQuery"));
-            Assert.True(UI.WaitFor(() => UI.Ctl<DataGridView>("checkGrid").Rows.Cast<DataGridViewRow>().Count(r => !r.IsNewRow) == 1), "line 110");
+            Assert.True(UI.WaitFor(() => UI.Ctl<DataGridView>("checkGrid").Rows.Cast<DataGridViewRow>().Count(r => !r.IsNewRow) == 1
+                && Convert.ToInt32(((JValue)UI.Ctl<DataGridView>("checkGrid").Rows[0].Cells[0].Value).Value) == id), "line 110");
         }
 
         [Fact]
@@ -132,7 +133,7 @@ namespace touch.Tests
             UI.Click(UI.Ctl<UCBtnExt>("ucBtnExt7"));
             Assert.True(UI.WaitFor(() => Equals(ShownId(), 0) && remark.Text == "新增"), "line 133");
 
-            Query(second.ToString());
+            Query(second);
             Open("checkGrid", second);
             UI.Raise(UI.Ctl<DataGridView>("checkGrid"), "DoubleClick");
             Assert.True(UI.WaitFor(() => Equals(ShownId(), second)), "line 138");
@@ -159,7 +160,7 @@ namespace touch.Tests
             UI.Answer(UI.Dialog<FrmDialog>(), DialogResult.OK);
             Assert.True(UI.WaitFor(() => Commons.getCheck(inBag.ToString()).Result.code == "-1", 10000, false), "line 160");
 
-            UI.On(() => { UI.Ctl<TabControl>("tabControl1").SelectedIndex = 1; UI.Ctl<UCTextBoxEx>("queBillcode").InputText = "DD20261201"; });
+            UI.On(() => { UI.Ctl<TabControl>("tabControl1").SelectedIndex = 1; UI.Ctl<UCTextBoxEx>("queBillcode").InputText = "DD20261201"; UI.Ctl<UCTextBoxEx>("queId").InputText = ""; });
             UI.Click(UI.Ctl<Button>("butQuery"));
             Open("checkGrid", queried);
             UI.Click(UI.Ctl<Button>("butDelete"));
@@ -178,7 +179,7 @@ namespace touch.Tests
                 UI.Ctl<UCTextBoxEx>("queJarno").InputText = "G2612-01";
                 UI.Ctl<UCTextBoxEx>("queItemname").InputText = "府绸";
             });
-            Query(id.ToString());
+            Query(id);
             Assert.Equal("合计：31.5/1", UI.On(() => UI.Ctl<Label>("labSum").Text));
             UI.On(() => UI.Ctl<DateTimePicker>("bDate").Value = DateTime.Now.AddDays(1));
             UI.Click(UI.Ctl<Button>("butQuery"));
