@@ -101,8 +101,8 @@ namespace touch
 
             // the middle: the defect list above, the roll list and the query page below
             this.panelSimple = new Panel { Name = "panelSimple", Dock = DockStyle.Fill };
-            this.ucPanelBuglist = new UCPanelTitle { Name = "ucPanelBuglist", Title = "疵点", Dock = DockStyle.Right, Width = 480 };
-            this.checkDetailGrid1 = new FzerpDatagrid { Name = "checkDetailGrid1", Location = new Point(0, 32), Size = new Size(478, 380), Anchor = AnchorStyles.Top | AnchorStyles.Left | AnchorStyles.Right | AnchorStyles.Bottom, AutoGenerateColumns = false };
+            this.ucPanelBuglist = new UCPanelTitle { Name = "ucPanelBuglist", Title = "疵点", Dock = DockStyle.Right, Width = 480, Padding = new Padding(0, 32, 0, 0) };
+            this.checkDetailGrid1 = new FzerpDatagrid { Name = "checkDetailGrid1", Dock = DockStyle.Fill, AutoGenerateColumns = false };
             this.bugname = Column("bugname", "疵点", "bugname", 110);
             this.id = Column("id", "id", "id", 40);
             this.checkinfoid = Column("checkinfoid", "checkinfoid", "checkinfoid", 40);
@@ -114,16 +114,18 @@ namespace touch
             this.id.Visible = false;
             this.checkinfoid.Visible = false;
             this.checkDetailGrid1.Columns.AddRange(new DataGridViewColumn[] { this.bugname, this.id, this.checkinfoid, this.bugposition, this.bugcount, this.bugscore, this.checkcode, this.remark });
-            this.labBugmsg = new Label { Name = "labBugmsg", Location = new Point(5, 418), Size = new Size(470, 40), Anchor = AnchorStyles.Left | AnchorStyles.Right | AnchorStyles.Bottom };
-            this.button1 = new Button { Name = "button1", Text = "删除疵点", Location = new Point(5, 460), Size = new Size(150, 44), Anchor = AnchorStyles.Left | AnchorStyles.Bottom };
-            this.butLianxu = new Button { Name = "butLianxu", Text = "连续疵点", Location = new Point(165, 460), Size = new Size(150, 44), Anchor = AnchorStyles.Left | AnchorStyles.Bottom };
-            this.ucPanelBuglist.Controls.AddRange(new Control[] { this.checkDetailGrid1, this.labBugmsg, this.button1, this.butLianxu });
+            this.labBugmsg = new Label { Name = "labBugmsg", Location = new Point(5, 2), Size = new Size(470, 40) };
+            this.button1 = new Button { Name = "button1", Text = "删除疵点", Location = new Point(5, 44), Size = new Size(150, 44) };
+            this.butLianxu = new Button { Name = "butLianxu", Text = "连续疵点", Location = new Point(165, 44), Size = new Size(150, 44) };
+            var bugTotals = new Panel { Dock = DockStyle.Bottom, Height = 92 };
+            bugTotals.Controls.AddRange(new Control[] { this.labBugmsg, this.button1, this.butLianxu });
+            this.ucPanelBuglist.Controls.AddRange(new Control[] { this.checkDetailGrid1, bugTotals });
 
             this.tabControl1 = new TabControl { Name = "tabControl1", Dock = DockStyle.Bottom, Height = 330 };
-            this.tabPage1 = new TabPage { Name = "tabPage1", Text = "唛头列表" };
-            this.tabPage2 = new TabPage { Name = "tabPage2", Text = "标签查询" };
-            this.ucPanelChecklistBag = new UCPanelTitle { Name = "ucPanelChecklistBag", Title = "本缸唛头", Dock = DockStyle.Fill };
-            this.bagGrid = new FzerpDatagrid { Name = "bagGrid", Location = new Point(0, 32), Size = new Size(700, 250), Anchor = AnchorStyles.Top | AnchorStyles.Left | AnchorStyles.Bottom, AutoGenerateColumns = false };
+            this.tabPage1 = new TabPage { Name = "tabPage1", Text = "唛头列表", Size = new Size(1000, 296) };
+            this.tabPage2 = new TabPage { Name = "tabPage2", Text = "标签查询", Size = new Size(1000, 296) };
+            this.ucPanelChecklistBag = new UCPanelTitle { Name = "ucPanelChecklistBag", Title = "本缸唛头", Dock = DockStyle.Fill, Size = new Size(1000, 296) };
+            this.bagGrid = new FzerpDatagrid { Name = "bagGrid", Location = new Point(0, 32), Size = new Size(700, 262), Anchor = AnchorStyles.Top | AnchorStyles.Left | AnchorStyles.Bottom, AutoGenerateColumns = false };
             this.dataGridViewTextBoxColumn1 = Column("dataGridViewTextBoxColumn1", "编号", "id", 90);
             this.dataGridViewTextBoxColumn2 = Column("dataGridViewTextBoxColumn2", "卷号", "checkCode", 90);
             this.dataGridViewTextBoxColumn10 = Column("dataGridViewTextBoxColumn10", "数量", "oncount", 100);
@@ -149,7 +151,7 @@ namespace touch
             this.button3 = new Button { Name = "button3", Text = "补打", Location = new Point(570, 52), Size = new Size(100, 36) };
             this.button4 = new Button { Name = "button4", Text = "button4", Visible = false };
             this.labSum = new Label { Name = "labSum", Location = new Point(680, 58), Size = new Size(300, 30) };
-            this.checkGrid = new FzerpDatagrid { Name = "checkGrid", Location = new Point(5, 95), Size = new Size(930, 200), Anchor = AnchorStyles.Top | AnchorStyles.Left | AnchorStyles.Bottom, AutoGenerateColumns = false };
+            this.checkGrid = new FzerpDatagrid { Name = "checkGrid", Location = new Point(5, 95), Size = new Size(930, 198), Anchor = AnchorStyles.Top | AnchorStyles.Left | AnchorStyles.Bottom, AutoGenerateColumns = false };
             this.CheckInfoID2 = Column("CheckInfoID2", "编号", "id", 80);
             this.dataGridViewTextBoxColumn4 = Column("dataGridViewTextBoxColumn4", "订单", "billCode", 120);
             this.dataGridViewTextBoxColumn7 = Column("dataGridViewTextBoxColumn7", "品名", "item8", 160);

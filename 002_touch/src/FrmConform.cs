@@ -41,6 +41,12 @@ namespace touch
             ucOncount2.TextChanged += ucCutCount2_TextChanged;
         }
 
+        protected override void OnShown(EventArgs e)
+        {
+            base.OnShown(e);
+            ucCutCount2_TextChanged(this, e);
+        }
+
         /// <summary>The width of the fabric in cm, for the weight per square metre.</summary>
         public string width { get; set; }
 

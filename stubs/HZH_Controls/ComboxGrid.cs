@@ -60,7 +60,7 @@ namespace HZH_Controls.Controls
         {
             btnDrop.Click += (sender, e) => { if (grid.Visible) grid.Visible = false; else ShowRows(GridDataSource); };
             txtInput.KeyUp += TxtInput_KeyUp;
-            txtInput.Leave += (sender, e) => BeginInvoke(new Action(() => { if (!grid.ContainsFocus) grid.Visible = false; }));
+            txtInput.Leave += (sender, e) => BeginInvoke(new Action(() => { if (!ContainsFocus && !grid.ContainsFocus) grid.Visible = false; }));
             grid.CellClick += (sender, e) => { if (e.RowIndex >= 0) Choose(grid.Rows[e.RowIndex]); };
             grid.KeyDown += (sender, e) => { if (e.KeyCode == Keys.Enter && grid.CurrentRow != null) { e.Handled = true; Choose(grid.CurrentRow); } };
             grid.ColumnWidthChanged += (sender, e) =>
