@@ -45,7 +45,7 @@ namespace touch.Tests
         public void Choosing_an_item_fills_its_fields()
         {
             UI.Choose("ucItem8", "弹力");
-            Assert.True(UI.WaitFor(() => Text("ucItem9") == "黑色"), "line 48");
+            Assert.True(UI.WaitFor(() => Text("ucItem9") == "黑色"));
             Assert.Equal(new[] { "K-2303", "210", "135", "6900000010031" }, new[] { Text("ucItem2"), Text("ucItem1"), Text("ucItem7"), Text("ucItem11") });
             Assert.Equal("MADLB", UI.On(() => UI.Ctl<UCComboxGrid>("ucBillCode").TextValue));
             Assert.Equal(3L, UI.On(() => UI.Ctl<UCComboxGrid>("ucItem8").Tag));
@@ -65,8 +65,8 @@ namespace touch.Tests
                 id = UI.Confirm();
             });
             Assert.Contains(";数量:25.5;重量:3.2)", UI.On(() => UI.Ctl<UCRollText>("ucRollRemark").Text));
-            Assert.True(UI.WaitFor(() => UI.Ctl<UCComboxGrid>("ucBillCode").TextValue == "" && UI.Ctl<DataGridView>("checkDetailGrid1").Rows.Count == 1), "line 68");
-            Assert.True(UI.WaitFor(() => UI.Ctl<DataGridView>("bagGrid").Rows.Cast<DataGridViewRow>().Any(r => r.Cells[0].Value is JValue && Convert.ToInt32(((JValue)r.Cells[0].Value).Value) == id)), "line 69");
+            Assert.True(UI.WaitFor(() => UI.Ctl<UCComboxGrid>("ucBillCode").TextValue == "" && UI.Ctl<DataGridView>("checkDetailGrid1").Rows.Count == 1));
+            Assert.True(UI.WaitFor(() => UI.Ctl<DataGridView>("bagGrid").Rows.Cast<DataGridViewRow>().Any(r => r.Cells[0].Value is JValue && Convert.ToInt32(((JValue)r.Cells[0].Value).Value) == id)));
 
             Result saved = Commons.getCheck(id.ToString()).Result;
             Assert.Equal(25.5, (double)saved.data["oncount"]);
@@ -74,7 +74,7 @@ namespace touch.Tests
             Assert.Equal(piece.ToString("00"), (string)saved.data["checkCode"]);
             Assert.Equal("破洞", (string)Commons.getCheckDetail(id.ToString()).Result.data[0]["bugname"]);
             UI.ChooseOrder();
-            Assert.True(UI.WaitFor(() => Text("ucCheckCode") == (piece + 1).ToString("00")), "line 77");
+            Assert.True(UI.WaitFor(() => Text("ucCheckCode") == (piece + 1).ToString("00")));
         }
 
         /// <summary>Saves a roll of the first order line and gives its id; the form is cleared after.</summary>
@@ -88,14 +88,14 @@ namespace touch.Tests
                 UI.Click(UI.Ctl<UCBtnExt>("ucBtnExt1"));
                 id = UI.Confirm();
             });
-            Assert.True(UI.WaitFor(() => UI.Ctl<UCComboxGrid>("ucBillCode").TextValue == ""), "line 91");
+            Assert.True(UI.WaitFor(() => UI.Ctl<UCComboxGrid>("ucBillCode").TextValue == ""));
             return id;
         }
 
         static void Open(string gridName, int id)
         {
             var grid = UI.Ctl<DataGridView>(gridName);
-            Assert.True(UI.WaitFor(() => grid.Rows.Cast<DataGridViewRow>().Any(r => r.Cells[0].Value is JValue && Convert.ToInt32(((JValue)r.Cells[0].Value).Value) == id)), "line 98");
+            Assert.True(UI.WaitFor(() => grid.Rows.Cast<DataGridViewRow>().Any(r => r.Cells[0].Value is JValue && Convert.ToInt32(((JValue)r.Cells[0].Value).Value) == id)));
             UI.On(() =>
             {
                 grid.ClearSelection();
@@ -108,7 +108,7 @@ namespace touch.Tests
             UI.On(() => { UI.Ctl<TabControl>("tabControl1").SelectedIndex = 1; UI.Ctl<UCTextBoxEx>("queId").InputText = id.ToString(); });
             UI.Click(UI.Ctl<Button>("butQuery"));
             Assert.True(UI.WaitFor(() => UI.Ctl<DataGridView>("checkGrid").Rows.Cast<DataGridViewRow>().Count(r => !r.IsNewRow) == 1
-                && Convert.ToInt32(((JValue)UI.Ctl<DataGridView>("checkGrid").Rows[0].Cells[0].Value).Value) == id), "line 110");
+                && Convert.ToInt32(((JValue)UI.Ctl<DataGridView>("checkGrid").Rows[0].Cells[0].Value).Value) == id));
         }
 
         [Fact]
@@ -117,31 +117,31 @@ namespace touch.Tests
             int first = SaveRoll("11"), second = SaveRoll("12");
             var remark = UI.Ctl<UCRollText>("ucRollRemark");
             UI.Click(UI.Ctl<UCBtnExt>("ucBtnUp"));
-            Assert.True(UI.WaitFor(() => Equals(ShownId(), second) && remark.Text == "查看/修改唛头"), "line 119");
+            Assert.True(UI.WaitFor(() => Equals(ShownId(), second) && remark.Text == "查看/修改唛头"));
             Assert.False(UI.Get<System.Timers.Timer>(UI.Form, "timer").Enabled);
             UI.Click(UI.Ctl<UCBtnExt>("ucBtnUp"));
-            Assert.True(UI.WaitFor(() => Equals(ShownId(), first) && UI.Ctl<UCLEDNums>("ucOncount").Value == "11"), "line 122");
+            Assert.True(UI.WaitFor(() => Equals(ShownId(), first) && UI.Ctl<UCLEDNums>("ucOncount").Value == "11"));
             UI.Click(UI.Ctl<UCBtnExt>("ucBtnDown"));
-            Assert.True(UI.WaitFor(() => Equals(ShownId(), second)), "step 1");
+            Assert.True(UI.WaitFor(() => Equals(ShownId(), second)));
             UI.Click(UI.Ctl<UCBtnExt>("ucBtnDown"));
-            Assert.True(UI.WaitFor(() => Equals(ShownId(), 0) && remark.Text == "新增"), "line 126");
+            Assert.True(UI.WaitFor(() => Equals(ShownId(), 0) && remark.Text == "新增"));
             Assert.True(UI.Get<System.Timers.Timer>(UI.Form, "timer").Enabled);
 
             Open("bagGrid", first);
             UI.Raise(UI.Ctl<DataGridView>("bagGrid"), "DoubleClick");
-            Assert.True(UI.WaitFor(() => Equals(ShownId(), first) && UI.Ctl<TabControl>("tabControl1").SelectedIndex == 0), "line 131");
+            Assert.True(UI.WaitFor(() => Equals(ShownId(), first) && UI.Ctl<TabControl>("tabControl1").SelectedIndex == 0));
             UI.Click(UI.Ctl<UCBtnExt>("ucBtnExt7"));
-            Assert.True(UI.WaitFor(() => Equals(ShownId(), 0) && remark.Text == "新增"), "line 133");
+            Assert.True(UI.WaitFor(() => Equals(ShownId(), 0) && remark.Text == "新增"));
 
             Query(second);
             Open("checkGrid", second);
             UI.Raise(UI.Ctl<DataGridView>("checkGrid"), "DoubleClick");
-            Assert.True(UI.WaitFor(() => Equals(ShownId(), second)), "line 138");
+            Assert.True(UI.WaitFor(() => Equals(ShownId(), second)));
 
             Open("bagGrid", first);
             UI.Click(UI.Ctl<Button>("button5"));
             UI.Answer(UI.Dialog<FrmConform>(), DialogResult.OK);
-            Assert.True(UI.WaitFor(() => PrintTests.Printed().Contains("id=" + first + ";")), "step 2");
+            Assert.True(UI.WaitFor(() => PrintTests.Printed().Contains("id=" + first + ";")));
         }
 
         [Fact]
@@ -150,22 +150,22 @@ namespace touch.Tests
             int queried = SaveRoll("21"), inBag = SaveRoll("22"), shown = SaveRoll("23");
             Open("bagGrid", shown);
             UI.Raise(UI.Ctl<DataGridView>("bagGrid"), "DoubleClick");
-            Assert.True(UI.WaitFor(() => Equals(ShownId(), shown)), "line 152");
+            Assert.True(UI.WaitFor(() => Equals(ShownId(), shown)));
             UI.Click(UI.Ctl<UCBtnExt>("ucBtnExt2"));
-            Assert.True(UI.WaitFor(() => UI.Ctl<UCRollText>("ucRollRemark").Text == "删除成功"), "line 154");
+            Assert.True(UI.WaitFor(() => UI.Ctl<UCRollText>("ucRollRemark").Text == "删除成功"));
             Assert.Equal("-1", Commons.getCheck(shown.ToString()).Result.code);
 
             Open("bagGrid", inBag);
             UI.Click(UI.Ctl<Button>("butBag"));
             UI.Answer(UI.Dialog<FrmDialog>(), DialogResult.OK);
-            Assert.True(UI.WaitFor(() => Commons.getCheck(inBag.ToString()).Result.code == "-1", 10000, false), "line 160");
+            Assert.True(UI.WaitFor(() => Commons.getCheck(inBag.ToString()).Result.code == "-1", 10000, false));
 
             UI.On(() => { UI.Ctl<TabControl>("tabControl1").SelectedIndex = 1; UI.Ctl<UCTextBoxEx>("queBillcode").InputText = "DD20261201"; UI.Ctl<UCTextBoxEx>("queId").InputText = ""; });
             UI.Click(UI.Ctl<Button>("butQuery"));
             Open("checkGrid", queried);
             UI.Click(UI.Ctl<Button>("butDelete"));
             UI.Answer(UI.Dialog<FrmDialog>(), DialogResult.OK);
-            Assert.True(UI.WaitFor(() => Commons.getCheck(queried.ToString()).Result.code == "-1", 10000, false), "line 166");
+            Assert.True(UI.WaitFor(() => Commons.getCheck(queried.ToString()).Result.code == "-1", 10000, false));
             UI.On(() => UI.Ctl<UCTextBoxEx>("queBillcode").InputText = "");
         }
 
@@ -183,7 +183,7 @@ namespace touch.Tests
             Assert.Equal("合计：31.5/1", UI.On(() => UI.Ctl<Label>("labSum").Text));
             UI.On(() => UI.Ctl<DateTimePicker>("bDate").Value = DateTime.Now.AddDays(1));
             UI.Click(UI.Ctl<Button>("butQuery"));
-            Assert.True(UI.WaitFor(() => UI.Ctl<Label>("labSum").Text == "合计：0/0"), "line 184");
+            Assert.True(UI.WaitFor(() => UI.Ctl<Label>("labSum").Text == "合计：0/0"));
             UI.On(() =>
             {
                 UI.Ctl<DateTimePicker>("bDate").Value = DateTime.Now;
@@ -199,15 +199,15 @@ namespace touch.Tests
             var machine = UI.Ctl<UCTextBoxEx>("ucBagMachine");
             UI.On(() => machine.InputText = id.ToString());
             UI.Raise(machine, "SearchClick");
-            Assert.True(UI.WaitFor(() => Equals(ShownId(), id.ToString()) && UI.Ctl<UCComboxGrid>("ucItem8").TextValue == "全棉府绸"), "line 200");
+            Assert.True(UI.WaitFor(() => Equals(ShownId(), id.ToString()) && UI.Ctl<UCComboxGrid>("ucItem8").TextValue == "全棉府绸"));
             Assert.Equal("DD20261201", UI.On(() => UI.Ctl<UCComboxGrid>("ucBillCode").TextValue));
             Assert.Equal("G2612-01", Text("ucProductionSN"));
 
             UI.Click(UI.Ctl<UCBtnExt>("ucBtnClear"));
-            Assert.True(UI.WaitFor(() => Equals(ShownId(), 0) && Text("ucProductionSN") == ""), "line 205");
+            Assert.True(UI.WaitFor(() => Equals(ShownId(), 0) && Text("ucProductionSN") == ""));
             UI.On(() => machine.InputText = "http://127.0.0.1/label?id=" + id);
             UI.On(() => UI.Invoke(machine.txtInput, "OnKeyDown", new KeyEventArgs(Keys.Return)));
-            Assert.True(UI.WaitFor(() => Equals(ShownId(), id.ToString()) && machine.InputText == id.ToString() && Text("ucProductionSN") == "G2612-01"), "line 208");
+            Assert.True(UI.WaitFor(() => Equals(ShownId(), id.ToString()) && machine.InputText == id.ToString() && Text("ucProductionSN") == "G2612-01"));
 
             UI.On(() => machine.InputText = "999");
             UI.Raise(machine, "SearchClick");
@@ -219,11 +219,11 @@ namespace touch.Tests
         {
             int id = SaveRoll("51");
             UI.ChooseOrder();
-            Assert.True(UI.WaitFor(() => UI.Ctl<DataGridView>("bagGrid").Rows.Count > 1), "line 220");
+            Assert.True(UI.WaitFor(() => UI.Ctl<DataGridView>("bagGrid").Rows.Count > 1));
             int printed = PrintTests.Printed().Length;
             UI.Click(UI.Ctl<UCBtnExt>("ucBtnFinish"));
-            Assert.True(UI.WaitFor(() => UI.Ctl<UCRollText>("ucRollRemark").Text == "本缸已经完成"), "line 223");
-            Assert.True(UI.WaitFor(() => PrintTests.Printed().Substring(printed).Contains("=== 清单")), "line 224");
+            Assert.True(UI.WaitFor(() => UI.Ctl<UCRollText>("ucRollRemark").Text == "本缸已经完成"));
+            Assert.True(UI.WaitFor(() => PrintTests.Printed().Substring(printed).Contains("=== 清单")));
             Assert.Contains("id=" + id + ";", PrintTests.Printed().Substring(printed));
         }
 
@@ -233,14 +233,14 @@ namespace touch.Tests
             UI.Click(UI.Ctl<UCBtnExt>("ucBtnClear"));
             var jar = UI.Ctl<UCTextBoxEx>("ucProductionSN");
             UI.Raise(jar, "SearchClick");
-            Assert.True(UI.WaitFor(() => jar.InputText != ""), "line 234");
+            Assert.True(UI.WaitFor(() => jar.InputText != ""));
             int first = int.Parse(Text("ucProductionSN"));
             UI.Raise(jar, "SearchClick");
-            Assert.True(UI.WaitFor(() => jar.InputText == (first + 1).ToString()), "line 237");
-            Assert.True(UI.WaitFor(() => UI.Ctl<Label>("labBag").Text == "合计：0/0/0"), "line 238");
+            Assert.True(UI.WaitFor(() => jar.InputText == (first + 1).ToString()));
+            Assert.True(UI.WaitFor(() => UI.Ctl<Label>("labBag").Text == "合计：0/0/0"));
             var bag = UI.Ctl<UCTextBoxEx>("ucBagNumber");
             UI.Raise(bag, "SearchClick");
-            Assert.True(UI.WaitFor(() => bag.InputText != "" && int.Parse(bag.InputText) > 500), "line 241");
+            Assert.True(UI.WaitFor(() => bag.InputText != "" && int.Parse(bag.InputText) > 500));
         }
 
         [Fact]
