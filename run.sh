@@ -8,7 +8,7 @@ preload=$(bash stubs/start.sh)
 if [ -z "${DISPLAY:-}" ]; then
   Xvfb :99 -screen 0 1920x1080x24 >/dev/null 2>&1 &
   export DISPLAY=:99
-  sleep 1
+  for i in $(seq 50); do [ -e /tmp/.X11-unix/X99 ] && break; sleep 0.1; done
 fi
 cd 002_touch/bin/Debug/net48
 MONO_IOMAP=all LD_PRELOAD="$preload" exec mono touch.exe

@@ -9,7 +9,7 @@ if [ -z "${DISPLAY:-}" ]; then
   Xvfb :98 -screen 0 1920x1080x24 >/dev/null 2>&1 &
   xvfb=$!
   export DISPLAY=:98
-  sleep 1
+  for i in $(seq 50); do [ -e /tmp/.X11-unix/X98 ] && break; sleep 0.1; done
 fi
 status=0
 MONO_IOMAP=all LD_PRELOAD="$preload" dotnet test touch.sln --no-build || status=$?
