@@ -4,7 +4,6 @@ using HZH_Controls.Controls;
 using System;
 using System.Collections.Generic;
 using System.Drawing;
-using System.Text.RegularExpressions;
 using System.Threading;
 using System.Windows.Forms;
 
@@ -94,21 +93,18 @@ namespace HZH_Controls.Forms
         }
     }
 
-    /// <summary>A modal form that asks for one value per name; Values holds them in order.</summary>
+    /// <summary>
+    /// A modal form that asks for one value per name; Values holds them in order. The program
+    /// passes no patterns, lengths or required names, so those arguments are accepted and unused.
+    /// </summary>
     public class FrmInputs : Form
     {
         private readonly List<TextBox> boxes = new List<TextBox>();
-        private readonly string[] names;
-        private readonly Dictionary<string, string> regexes;
-        private readonly List<string> mustInputs;
 
         public FrmInputs(string title, string[] inputNames, Dictionary<string, TextInputType> inputTypes = null, Dictionary<string, string> regexes = null,
             Dictionary<string, int> maxLengths = null, List<string> mustInputs = null, Dictionary<string, string> defaultValues = null)
         {
             Text = title;
-            names = inputNames;
-            this.regexes = regexes;
-            this.mustInputs = mustInputs;
             FormBorderStyle = FormBorderStyle.FixedDialog;
             StartPosition = FormStartPosition.CenterParent;
             ClientSize = new Size(420, 60 + inputNames.Length * 50 + 60);
@@ -121,17 +117,13 @@ namespace HZH_Controls.Forms
                 string value;
                 if (defaultValues != null && defaultValues.TryGetValue(name, out value))
                     box.Text = value;
-                int maxLength;
-                if (maxLengths != null && maxLengths.TryGetValue(name, out maxLength))
-                    box.MaxLength = maxLength;
                 TextInputType type;
                 if (inputTypes != null && inputTypes.TryGetValue(name, out type) && type == TextInputType.Number)
                     box.KeyPress += (sender, e) => e.Handled = !(char.IsControl(e.KeyChar) || char.IsDigit(e.KeyChar) || e.KeyChar == '.' || e.KeyChar == '-');
                 boxes.Add(box);
                 Controls.Add(box);
             }
-            var ok = new Button { Text = "确定", Size = new Size(120, 44), Location = new Point(280, ClientSize.Height - 54) };
-            ok.Click += (sender, e) => { if (Check()) DialogResult = DialogResult.OK; };
+            var ok = new Button { Text = "确定", DialogResult = DialogResult.OK, Size = new Size(120, 44), Location = new Point(280, ClientSize.Height - 54) };
             var cancel = new Button { Text = "取消", DialogResult = DialogResult.Cancel, Size = new Size(120, 44), Location = new Point(20, ClientSize.Height - 54) };
             Controls.Add(ok);
             Controls.Add(cancel);
@@ -142,21 +134,6 @@ namespace HZH_Controls.Forms
         public string[] Values
         {
             get { return boxes.ConvertAll(b => b.Text).ToArray(); }
-        }
-
-        private bool Check()
-        {
-            for (int i = 0; i < names.Length; i++)
-            {
-                string pattern;
-                bool missing = mustInputs != null && mustInputs.Contains(names[i]) && boxes[i].Text == "";
-                if (missing || (regexes != null && regexes.TryGetValue(names[i], out pattern) && !Regex.IsMatch(boxes[i].Text, pattern)))
-                {
-                    boxes[i].Focus();
-                    return false;
-                }
-            }
-            return true;
         }
     }
 
