@@ -79,7 +79,8 @@ namespace HZH_Controls.Forms
             Size = new Size(300, 50);
             BackColor = color;
             Controls.Add(new Label { Text = text, Dock = DockStyle.Fill, ForeColor = Color.White, TextAlign = ContentAlignment.MiddleCenter, Font = new Font(Font.FontFamily, 12F) });
-            closeTimer.Tick += (sender, e) => { closeTimer.Stop(); Close(); };
+            // A form that a modal window disables does not close: the timer tries again until it does.
+            closeTimer.Tick += (sender, e) => { Close(); if (IsDisposed) closeTimer.Stop(); };
         }
 
         public static FrmTips ShowTipsSuccess(Form owner, string text)
