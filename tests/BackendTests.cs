@@ -92,14 +92,24 @@ namespace touch.Tests
             return id;
         }
 
-        static void Open(string gridName, int id)
+        /// <summary>The ids of a list's data rows, as the grid shows them.</summary>
+        static int[] Ids(string gridName)
+        {
+            return UI.On(() => UI.Ctl<DataGridView>(gridName).Rows.Cast<DataGridViewRow>().Where(r => !r.IsNewRow)
+                .Select(r => Convert.ToInt32(((JValue)r.Cells[0].Value).Value)).ToArray());
+        }
+
+        /// <summary>Chooses the rows of these records as clicks do: the last one clicked is the current row.</summary>
+        static void Open(string gridName, params int[] ids)
         {
             var grid = UI.Ctl<DataGridView>(gridName);
-            Assert.True(UI.WaitFor(() => grid.Rows.Cast<DataGridViewRow>().Any(r => r.Cells[0].Value is JValue && Convert.ToInt32(((JValue)r.Cells[0].Value).Value) == id)));
+            Assert.True(UI.WaitFor(() => ids.All(Ids(gridName).Contains)));
             UI.On(() =>
             {
+                grid.CurrentCell = grid.Rows[Array.IndexOf(Ids(gridName), ids.Last())].Cells[0];
                 grid.ClearSelection();
-                grid.Rows.Cast<DataGridViewRow>().First(r => r.Cells[0].Value is JValue && Convert.ToInt32(((JValue)r.Cells[0].Value).Value) == id).Selected = true;
+                foreach (int id in ids)
+                    grid.Rows[Array.IndexOf(Ids(gridName), id)].Selected = true;
             });
         }
 
@@ -138,16 +148,23 @@ namespace touch.Tests
             UI.Raise(UI.Ctl<DataGridView>("checkGrid"), "DoubleClick");
             Assert.True(UI.WaitFor(() => Equals(ShownId(), second)));
 
+            string code = (string)Commons.getCheck(first.ToString()).Result.data["checkCode"];
+            object list = UI.On(() => UI.Ctl<DataGridView>("bagGrid").DataSource);
+            UI.Click(UI.Ctl<UCBtnExt>("ucBtnClear"));
+            Assert.True(UI.WaitFor(() => Text("ucProductionSN") == "" && UI.Ctl<DataGridView>("bagGrid").DataSource != list));
+            int printed = PrintTests.Printed().Length;
             Open("bagGrid", first);
             UI.Click(UI.Ctl<Button>("button5"));
             UI.Answer(UI.Dialog<FrmConform>(), DialogResult.OK);
-            Assert.True(UI.WaitFor(() => PrintTests.Printed().Contains("id=" + first + ";")));
+            Assert.True(UI.WaitFor(() => PrintTests.Printed().Substring(printed).Contains("id=" + first + ";")));
+            Assert.Contains(" checkCode=" + code + ";", PrintTests.Printed().Substring(printed));
+            Assert.Equal(code, (string)Commons.getCheck(first.ToString()).Result.data["checkCode"]);
         }
 
         [Fact]
         public void The_shown_record_and_the_chosen_rows_of_either_list_are_deleted()
         {
-            int queried = SaveRoll("21"), inBag = SaveRoll("22"), shown = SaveRoll("23");
+            int chosen = SaveRoll("21"), kept = SaveRoll("22"), last = SaveRoll("23"), shown = SaveRoll("24");
             Open("bagGrid", shown);
             UI.Raise(UI.Ctl<DataGridView>("bagGrid"), "DoubleClick");
             Assert.True(UI.WaitFor(() => Equals(ShownId(), shown)));
@@ -155,18 +172,25 @@ namespace touch.Tests
             Assert.True(UI.WaitFor(() => UI.Ctl<UCRollText>("ucRollRemark").Text == "删除成功"));
             Assert.Equal("-1", Commons.getCheck(shown.ToString()).Result.code);
 
-            Open("bagGrid", inBag);
+            Assert.True(UI.WaitFor(() => Ids("bagGrid").Last() == last));
+            int[] listed = Ids("bagGrid");
+            Open("bagGrid", chosen, last);
             UI.Click(UI.Ctl<Button>("butBag"));
             UI.Answer(UI.Dialog<FrmDialog>(), DialogResult.OK);
-            Assert.True(UI.WaitFor(() => Commons.getCheck(inBag.ToString()).Result.code == "-1", 10000, false));
+            Assert.True(UI.WaitFor(() => Commons.getCheck(last.ToString()).Result.code == "-1" && Commons.getCheck(chosen.ToString()).Result.code == "-1", 10000, false), "the roll list's rows were not deleted");
+            Assert.Equal(listed.Where(id => id != chosen && id != last), Ids("bagGrid"));
 
             UI.On(() => { UI.Ctl<TabControl>("tabControl1").SelectedIndex = 1; UI.Ctl<UCTextBoxEx>("queBillcode").InputText = "DD20261201"; UI.Ctl<UCTextBoxEx>("queId").InputText = ""; });
             UI.Click(UI.Ctl<Button>("butQuery"));
-            Open("checkGrid", queried);
+            Assert.True(UI.WaitFor(() => Ids("checkGrid").Last() == kept));
+            listed = Ids("checkGrid");
+            Open("checkGrid", listed);
             UI.Click(UI.Ctl<Button>("butDelete"));
             UI.Answer(UI.Dialog<FrmDialog>(), DialogResult.OK);
-            Assert.True(UI.WaitFor(() => Commons.getCheck(queried.ToString()).Result.code == "-1", 10000, false));
-            UI.On(() => UI.Ctl<UCTextBoxEx>("queBillcode").InputText = "");
+            Assert.True(UI.WaitFor(() => Commons.getCheck(kept.ToString()).Result.code == "-1", 10000, false), "the query list's rows were not deleted");
+            Assert.Empty(Ids("checkGrid"));
+            Assert.All(listed, id => Assert.Equal("-1", Commons.getCheck(id.ToString()).Result.code));
+            UI.On(() => { UI.Ctl<UCTextBoxEx>("queBillcode").InputText = ""; UI.Ctl<TabControl>("tabControl1").SelectedIndex = 0; });
         }
 
         [Fact]
@@ -212,6 +236,7 @@ namespace touch.Tests
             UI.On(() => machine.InputText = "999");
             UI.Raise(machine, "SearchClick");
             UI.Answer(UI.Dialog<Form>(f => f.Text == "没有找到这个条码"), DialogResult.OK);
+            Assert.Equal((string)Commons.getCheck(id.ToString()).Result.data["checkCode"], Text("ucCheckCode"));
         }
 
         [Fact]

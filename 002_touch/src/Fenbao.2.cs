@@ -763,7 +763,9 @@ namespace touch
             int codeDESC = Convert.ToInt32(ini.readIni("codeDESC", "1"));
             if (codeDESC == 0)
             {
-                ucCheckCode.InputText = await nextPibuCode();
+                string code = await nextPibuCode();
+                // A saved record that is shown (its id in ucOncount.Tag) keeps its own piece number.
+                if ("".Equals(ucOncount.Tag) || Convert.ToInt32(ucOncount.Tag) <= 0) ucCheckCode.InputText = code;
             }
             bagQuery();
         }

@@ -16,5 +16,32 @@ namespace touch
             RowTemplate.Height = 36;
             ColumnHeadersHeight = 36;
         }
+
+        protected override DataGridViewRowCollection CreateRowsInstance()
+        {
+            return new BoundRowCollection(this);
+        }
+
+        /// <summary>Rows.Remove on a bound grid takes the row's item out of the list, and the grid follows the list.</summary>
+        private class BoundRowCollection : DataGridViewRowCollection
+        {
+            public BoundRowCollection(DataGridView grid) : base(grid)
+            {
+            }
+
+            public override void Remove(DataGridViewRow row)
+            {
+                DataGridView grid = DataGridView;
+                if (grid.DataSource == null)
+                {
+                    base.Remove(row);
+                    return;
+                }
+                // The current cell would move onto the new-row, which asks the list for a new item.
+                if (grid.CurrentCell != null && grid.CurrentCell.RowIndex == row.Index)
+                    grid.CurrentCell = null;
+                ((CurrencyManager)grid.BindingContext[grid.DataSource, grid.DataMember]).RemoveAt(row.Index);
+            }
+        }
     }
 }
