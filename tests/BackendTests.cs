@@ -66,7 +66,7 @@ namespace touch.Tests
             });
             Assert.Contains(";数量:25.5;重量:3.2)", UI.On(() => UI.Ctl<UCRollText>("ucRollRemark").Text));
             Assert.True(UI.WaitFor(() => UI.Ctl<UCComboxGrid>("ucBillCode").TextValue == "" && UI.Ctl<DataGridView>("checkDetailGrid1").Rows.Count == 1));
-            Assert.True(UI.WaitFor(() => UI.Ctl<DataGridView>("bagGrid").Rows.Cast<DataGridViewRow>().Any(r => r.Cells[0].Value is JValue && Convert.ToInt32(((JValue)r.Cells[0].Value).Value) == id)));
+            Assert.True(UI.WaitFor(() => Ids("bagGrid").Contains(id)));
 
             Result saved = Commons.getCheck(id.ToString()).Result;
             Assert.Equal(25.5, (double)saved.data["oncount"]);
@@ -117,8 +117,7 @@ namespace touch.Tests
         {
             UI.On(() => { UI.Ctl<TabControl>("tabControl1").SelectedIndex = 1; UI.Ctl<UCTextBoxEx>("queId").InputText = id.ToString(); });
             UI.Click(UI.Ctl<Button>("butQuery"));
-            Assert.True(UI.WaitFor(() => UI.Ctl<DataGridView>("checkGrid").Rows.Cast<DataGridViewRow>().Count(r => !r.IsNewRow) == 1
-                && Convert.ToInt32(((JValue)UI.Ctl<DataGridView>("checkGrid").Rows[0].Cells[0].Value).Value) == id));
+            Assert.True(UI.WaitFor(() => Ids("checkGrid").SequenceEqual(new[] { id })));
         }
 
         [Fact]
