@@ -113,6 +113,25 @@ namespace touch.Tests
             });
         }
 
+        /// <summary>Taps the list's empty row and double-taps it as clicks do, then 删除: no row is left chosen, so nothing is deleted.</summary>
+        static void TapEmptyRowThenDelete(string gridName, string deleteButton)
+        {
+            var grid = UI.Ctl<DataGridView>(gridName);
+            int[] listed = Ids(gridName);
+            UI.On(() =>
+            {
+                var cell = grid.GetCellDisplayRectangle(0, grid.NewRowIndex, false);
+                UI.Invoke(grid, "OnMouseDown", new MouseEventArgs(MouseButtons.Left, 1, cell.X + 5, cell.Y + 5, 0));
+            });
+            UI.Raise(grid, "DoubleClick");
+            UI.Click(UI.Ctl<Button>(deleteButton));
+            FrmDialog asked = UI.On(() => Application.OpenForms.OfType<FrmDialog>().FirstOrDefault(f => f.Visible));
+            if (asked != null)
+                UI.Answer(asked, DialogResult.OK);
+            Assert.Equal(listed, Ids(gridName));
+            Assert.All(listed, id => Assert.Equal("0", Commons.getCheck(id.ToString()).Result.code));
+        }
+
         static void Query(int id)
         {
             UI.On(() => { UI.Ctl<TabControl>("tabControl1").SelectedIndex = 1; UI.Ctl<UCTextBoxEx>("queId").InputText = id.ToString(); });
@@ -178,6 +197,8 @@ namespace touch.Tests
             UI.Answer(UI.Dialog<FrmDialog>(), DialogResult.OK);
             Assert.True(UI.WaitFor(() => Commons.getCheck(last.ToString()).Result.code == "-1" && Commons.getCheck(chosen.ToString()).Result.code == "-1", 10000, false), "the roll list's rows were not deleted");
             Assert.Equal(listed.Where(id => id != chosen && id != last), Ids("bagGrid"));
+            Open("bagGrid", kept);
+            TapEmptyRowThenDelete("bagGrid", "butBag");
 
             UI.On(() => { UI.Ctl<TabControl>("tabControl1").SelectedIndex = 1; UI.Ctl<UCTextBoxEx>("queBillcode").InputText = "DD20261201"; UI.Ctl<UCTextBoxEx>("queId").InputText = ""; });
             UI.Click(UI.Ctl<Button>("butQuery"));
@@ -189,6 +210,7 @@ namespace touch.Tests
             Assert.True(UI.WaitFor(() => Commons.getCheck(kept.ToString()).Result.code == "-1", 10000, false), "the query list's rows were not deleted");
             Assert.Empty(Ids("checkGrid"));
             Assert.All(listed, id => Assert.Equal("-1", Commons.getCheck(id.ToString()).Result.code));
+            TapEmptyRowThenDelete("checkGrid", "butDelete");
             UI.On(() => { UI.Ctl<UCTextBoxEx>("queBillcode").InputText = ""; UI.Ctl<TabControl>("tabControl1").SelectedIndex = 0; });
         }
 
