@@ -122,8 +122,8 @@ namespace touch.Tests
             {
                 var cell = grid.GetCellDisplayRectangle(0, grid.NewRowIndex, false);
                 UI.Invoke(grid, "OnMouseDown", new MouseEventArgs(MouseButtons.Left, 1, cell.X + 5, cell.Y + 5, 0));
+                UI.Invoke(grid, "OnDoubleClick", EventArgs.Empty);
             });
-            UI.Raise(grid, "DoubleClick");
             UI.Click(UI.Ctl<Button>(deleteButton));
             FrmDialog asked = UI.On(() => Application.OpenForms.OfType<FrmDialog>().FirstOrDefault(f => f.Visible));
             if (asked != null)

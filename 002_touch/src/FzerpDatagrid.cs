@@ -17,12 +17,12 @@ namespace touch
             ColumnHeadersHeight = 36;
         }
 
-        /// <summary>A tap on a bound grid's new-row chooses no row: entering it would ask the list for a new item, which a JArray cannot make.</summary>
+        /// <summary>A tap on a bound grid's new-row leaves no row chosen or current: entering it would ask the list for a new item, which a JArray cannot make.</summary>
         protected override void OnMouseDown(MouseEventArgs e)
         {
             int rowIndex = HitTest(e.X, e.Y).RowIndex;
             if (DataSource != null && rowIndex >= 0 && rowIndex == NewRowIndex)
-                ClearSelection();
+                CurrentCell = null;
             else
                 base.OnMouseDown(e);
         }
