@@ -113,16 +113,36 @@ namespace touch.Tests
             });
         }
 
-        /// <summary>Taps the list's empty row and double-taps it as clicks do, then 删除: no row is left chosen, so nothing is deleted.</summary>
+        /// <summary>Taps a row once or twice as a user does, through the grid's own mouse handling. The second tap raises the double-click, which a cell editor opened by the first would take instead, so none may open.</summary>
+        static void Tap(DataGridView grid, int rowIndex, int taps)
+        {
+            var cell = grid.GetCellDisplayRectangle(0, rowIndex, false);
+            for (int clicks = 1; clicks <= taps; clicks++)
+            {
+                var press = new MouseEventArgs(MouseButtons.Left, clicks, cell.X + 5, cell.Y + 5, 0);
+                UI.Invoke(grid, "OnMouseDown", press);
+                UI.Invoke(grid, "OnMouseUp", press);
+            }
+            if (taps == 2)
+            {
+                Assert.False(grid.IsCurrentCellInEditMode, "a cell editor opened");
+                UI.Invoke(grid, "OnDoubleClick", EventArgs.Empty);
+            }
+        }
+
+        /// <summary>Taps the list's last row and presses Down and Enter (a scanner ends a code with it): the last row stays current. Then double-taps the empty row and presses 删除: no row is added or left chosen, so nothing is deleted.</summary>
         static void TapEmptyRowThenDelete(string gridName, string deleteButton)
         {
             var grid = UI.Ctl<DataGridView>(gridName);
             int[] listed = Ids(gridName);
             UI.On(() =>
             {
-                var cell = grid.GetCellDisplayRectangle(0, grid.NewRowIndex, false);
-                UI.Invoke(grid, "OnMouseDown", new MouseEventArgs(MouseButtons.Left, 1, cell.X + 5, cell.Y + 5, 0));
-                UI.Invoke(grid, "OnDoubleClick", EventArgs.Empty);
+                if (listed.Length > 0)
+                    Tap(grid, listed.Length - 1, 1);
+                foreach (Keys key in new[] { Keys.Down, Keys.Return })
+                    UI.Invoke(grid, "OnKeyDown", new KeyEventArgs(key));
+                Assert.Equal(listed.Length - 1, grid.CurrentCellAddress.Y);
+                Tap(grid, grid.NewRowIndex, 2);
             });
             UI.Click(UI.Ctl<Button>(deleteButton));
             FrmDialog asked = UI.On(() => Application.OpenForms.OfType<FrmDialog>().FirstOrDefault(f => f.Visible));
@@ -156,14 +176,14 @@ namespace touch.Tests
             Assert.True(UI.Get<System.Timers.Timer>(UI.Form, "timer").Enabled);
 
             Open("bagGrid", first);
-            UI.Raise(UI.Ctl<DataGridView>("bagGrid"), "DoubleClick");
+            UI.On(() => Tap(UI.Ctl<DataGridView>("bagGrid"), Array.IndexOf(Ids("bagGrid"), first), 2));
             Assert.True(UI.WaitFor(() => Equals(ShownId(), first) && UI.Ctl<TabControl>("tabControl1").SelectedIndex == 0));
             UI.Click(UI.Ctl<UCBtnExt>("ucBtnExt7"));
             Assert.True(UI.WaitFor(() => Equals(ShownId(), 0) && remark.Text == "新增"));
 
             Query(second);
             Open("checkGrid", second);
-            UI.Raise(UI.Ctl<DataGridView>("checkGrid"), "DoubleClick");
+            UI.On(() => Tap(UI.Ctl<DataGridView>("checkGrid"), Array.IndexOf(Ids("checkGrid"), second), 2));
             Assert.True(UI.WaitFor(() => Equals(ShownId(), second)));
 
             string code = (string)Commons.getCheck(first.ToString()).Result.data["checkCode"];
@@ -197,7 +217,6 @@ namespace touch.Tests
             UI.Answer(UI.Dialog<FrmDialog>(), DialogResult.OK);
             Assert.True(UI.WaitFor(() => Commons.getCheck(last.ToString()).Result.code == "-1" && Commons.getCheck(chosen.ToString()).Result.code == "-1", 10000, false), "the roll list's rows were not deleted");
             Assert.Equal(listed.Where(id => id != chosen && id != last), Ids("bagGrid"));
-            Open("bagGrid", kept);
             TapEmptyRowThenDelete("bagGrid", "butBag");
 
             UI.On(() => { UI.Ctl<TabControl>("tabControl1").SelectedIndex = 1; UI.Ctl<UCTextBoxEx>("queBillcode").InputText = "DD20261201"; UI.Ctl<UCTextBoxEx>("queId").InputText = ""; });

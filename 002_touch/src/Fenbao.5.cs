@@ -125,7 +125,7 @@ namespace touch
             this.tabPage1 = new TabPage { Name = "tabPage1", Text = "唛头列表", Size = new Size(1000, 296) };
             this.tabPage2 = new TabPage { Name = "tabPage2", Text = "标签查询", Size = new Size(1000, 296) };
             this.ucPanelChecklistBag = new UCPanelTitle { Name = "ucPanelChecklistBag", Title = "本缸唛头", Dock = DockStyle.Fill, Size = new Size(1000, 296) };
-            this.bagGrid = new FzerpDatagrid { Name = "bagGrid", Location = new Point(0, 32), Size = new Size(700, 262), Anchor = AnchorStyles.Top | AnchorStyles.Left | AnchorStyles.Bottom, AutoGenerateColumns = false };
+            this.bagGrid = new FzerpDatagrid { Name = "bagGrid", ReadOnly = true, Location = new Point(0, 32), Size = new Size(700, 262), Anchor = AnchorStyles.Top | AnchorStyles.Left | AnchorStyles.Bottom, AutoGenerateColumns = false };
             this.dataGridViewTextBoxColumn1 = Column("dataGridViewTextBoxColumn1", "编号", "id", 90);
             this.dataGridViewTextBoxColumn2 = Column("dataGridViewTextBoxColumn2", "卷号", "checkCode", 90);
             this.dataGridViewTextBoxColumn10 = Column("dataGridViewTextBoxColumn10", "数量", "oncount", 100);
@@ -151,7 +151,7 @@ namespace touch
             this.button3 = new Button { Name = "button3", Text = "补打", Location = new Point(570, 52), Size = new Size(100, 36) };
             this.button4 = new Button { Name = "button4", Text = "button4", Visible = false };
             this.labSum = new Label { Name = "labSum", Location = new Point(680, 58), Size = new Size(300, 30) };
-            this.checkGrid = new FzerpDatagrid { Name = "checkGrid", Location = new Point(5, 95), Size = new Size(930, 198), Anchor = AnchorStyles.Top | AnchorStyles.Left | AnchorStyles.Bottom, AutoGenerateColumns = false };
+            this.checkGrid = new FzerpDatagrid { Name = "checkGrid", ReadOnly = true, Location = new Point(5, 95), Size = new Size(930, 198), Anchor = AnchorStyles.Top | AnchorStyles.Left | AnchorStyles.Bottom, AutoGenerateColumns = false };
             this.CheckInfoID2 = Column("CheckInfoID2", "编号", "id", 80);
             this.dataGridViewTextBoxColumn4 = Column("dataGridViewTextBoxColumn4", "订单", "billCode", 120);
             this.dataGridViewTextBoxColumn7 = Column("dataGridViewTextBoxColumn7", "品名", "item8", 160);

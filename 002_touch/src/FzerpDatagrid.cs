@@ -27,6 +27,15 @@ namespace touch
                 base.OnMouseDown(e);
         }
 
+        /// <summary>Down or Enter (a scanner's too) on a bound grid's last row keeps that row current: the new-row below it would ask the list for a new item.</summary>
+        protected override bool ProcessDataGridViewKey(KeyEventArgs e)
+        {
+            Keys key = e.KeyData & Keys.KeyCode;
+            if (DataSource != null && (key == Keys.Down || key == Keys.Return) && CurrentCellAddress.Y == NewRowIndex - 1)
+                return true;
+            return base.ProcessDataGridViewKey(e);
+        }
+
         protected override DataGridViewRowCollection CreateRowsInstance()
         {
             return new BoundRowCollection(this);
