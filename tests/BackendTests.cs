@@ -130,7 +130,7 @@ namespace touch.Tests
             }
         }
 
-        /// <summary>Taps the list's last row and presses Down and Enter (a scanner ends a code with it): the last row stays current. Then double-taps the empty row and presses 删除: no row is added or left chosen, so nothing is deleted.</summary>
+        /// <summary>Taps the list's last row and presses PageDown, Down and Enter (a scanner ends a code with it): the last row stays current. Then double-taps the empty row and presses 删除: no row is added or left chosen, so nothing is deleted.</summary>
         static void TapEmptyRowThenDelete(string gridName, string deleteButton)
         {
             var grid = UI.Ctl<DataGridView>(gridName);
@@ -139,7 +139,7 @@ namespace touch.Tests
             {
                 if (listed.Length > 0)
                     Tap(grid, listed.Length - 1, 1);
-                foreach (Keys key in new[] { Keys.Down, Keys.Return })
+                foreach (Keys key in new[] { Keys.PageDown, Keys.Down, Keys.Return })
                     UI.Invoke(grid, "OnKeyDown", new KeyEventArgs(key));
                 Assert.Equal(listed.Length - 1, grid.CurrentCellAddress.Y);
                 Tap(grid, grid.NewRowIndex, 2);

@@ -17,23 +17,12 @@ namespace touch
             ColumnHeadersHeight = 36;
         }
 
-        /// <summary>A tap on a bound grid's new-row leaves no row chosen or current: entering it would ask the list for a new item, which a JArray cannot make.</summary>
-        protected override void OnMouseDown(MouseEventArgs e)
+        /// <summary>No key (Down, Enter, PageDown, Ctrl+End...) or tap makes a bound grid's new-row current: entering it would ask the list for a new item, which a JArray cannot make. The current row stays; a key drops the selection, and the grid never counts the new-row among the selected rows.</summary>
+        protected override bool SetCurrentCellAddressCore(int columnIndex, int rowIndex, bool setAnchorCellAddress, bool validateCurrentCell, bool throughMouseClick)
         {
-            int rowIndex = HitTest(e.X, e.Y).RowIndex;
             if (DataSource != null && rowIndex >= 0 && rowIndex == NewRowIndex)
-                CurrentCell = null;
-            else
-                base.OnMouseDown(e);
-        }
-
-        /// <summary>Down or Enter (a scanner's too) on a bound grid's last row keeps that row current: the new-row below it would ask the list for a new item.</summary>
-        protected override bool ProcessDataGridViewKey(KeyEventArgs e)
-        {
-            Keys key = e.KeyData & Keys.KeyCode;
-            if (DataSource != null && (key == Keys.Down || key == Keys.Return) && CurrentCellAddress.Y == NewRowIndex - 1)
-                return true;
-            return base.ProcessDataGridViewKey(e);
+                return false;
+            return base.SetCurrentCellAddressCore(columnIndex, rowIndex, setAnchorCellAddress, validateCurrentCell, throughMouseClick);
         }
 
         protected override DataGridViewRowCollection CreateRowsInstance()
@@ -56,7 +45,7 @@ namespace touch
                     base.Remove(row);
                     return;
                 }
-                // The current cell would move onto the new-row, which asks the list for a new item.
+                // The grid would move the current cell to the next row; where that is the new-row, it stays on the removed row.
                 if (grid.CurrentCell != null && grid.CurrentCell.RowIndex == row.Index)
                     grid.CurrentCell = null;
                 ((CurrencyManager)grid.BindingContext[grid.DataSource, grid.DataMember]).RemoveAt(row.Index);
