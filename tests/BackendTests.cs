@@ -106,10 +106,11 @@ namespace touch.Tests
             Assert.True(UI.WaitFor(() => ids.All(Ids(gridName).Contains)));
             UI.On(() =>
             {
-                grid.CurrentCell = grid.Rows[Array.IndexOf(Ids(gridName), ids.Last())].Cells[0];
+                int[] listed = Ids(gridName);
+                grid.CurrentCell = grid.Rows[Array.IndexOf(listed, ids.Last())].Cells[0];
                 grid.ClearSelection();
                 foreach (int id in ids)
-                    grid.Rows[Array.IndexOf(Ids(gridName), id)].Selected = true;
+                    grid.Rows[Array.IndexOf(listed, id)].Selected = true;
             });
         }
 
