@@ -103,6 +103,7 @@ namespace touch.Tests
         static void Open(string gridName, params int[] ids)
         {
             var grid = UI.Ctl<DataGridView>(gridName);
+            UI.Settle();
             Assert.True(UI.WaitFor(() => ids.All(Ids(gridName).Contains)));
             UI.On(() =>
             {

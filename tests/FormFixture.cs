@@ -41,6 +41,9 @@ namespace touch.Tests
                 Application.ThreadException += (sender, e) => Errors.Add(e.Exception);
                 try
                 {
+                    // Mono installs a context of its own with each new control unless AutoInstall is off.
+                    WindowsFormsSynchronizationContext.AutoInstall = false;
+                    SynchronizationContext.SetSynchronizationContext(UI.Context = new CountingContext(new WindowsFormsSynchronizationContext()));
                     Form = new Form1();
                     Application.Run(Form);
                 }
@@ -62,6 +65,47 @@ namespace touch.Tests
         }
     }
 
+    /// <summary>
+    /// The form's thread's synchronization context: it hands its work to the WinForms one and counts the
+    /// program's async handlers that have not ended, so a test can wait until an earlier action's back-end
+    /// calls have all answered and the form has taken in their answers.
+    /// </summary>
+    public class CountingContext : SynchronizationContext
+    {
+        readonly SynchronizationContext inner;
+        public int Running;
+
+        public CountingContext(SynchronizationContext inner)
+        {
+            this.inner = inner;
+        }
+
+        public override void OperationStarted()
+        {
+            Interlocked.Increment(ref Running);
+        }
+
+        public override void OperationCompleted()
+        {
+            Interlocked.Decrement(ref Running);
+        }
+
+        public override void Post(SendOrPostCallback callback, object state)
+        {
+            inner.Post(callback, state);
+        }
+
+        public override void Send(SendOrPostCallback callback, object state)
+        {
+            inner.Send(callback, state);
+        }
+
+        public override SynchronizationContext CreateCopy()
+        {
+            return this;
+        }
+    }
+
     [CollectionDefinition("form")]
     public class FormCollection : ICollectionFixture<FormFixture>
     {
@@ -71,6 +115,7 @@ namespace touch.Tests
     public static class UI
     {
         public static Form1 Form;
+        public static CountingContext Context;
 
         public static T Ctl<T>(string name) where T : Control
         {
@@ -160,6 +205,12 @@ namespace touch.Tests
             return false;
         }
 
+        /// <summary>Waits, after the first sign of an action, until the async handlers it started, and the back-end calls they await, have ended.</summary>
+        public static void Settle()
+        {
+            Assert.True(WaitFor(() => Context.Running == 0), "the form's back-end calls did not end");
+        }
+
         public static T Dialog<T>(Func<T, bool> which = null) where T : Form
         {
             T dialog = null;
@@ -202,6 +253,7 @@ namespace touch.Tests
         {
             Choose("ucBillCode", "DD20261201");
             Assert.True(WaitFor(() => Ctl<UCTextBoxEx>("ucItem6").InputText == "150" && Ctl<UCTextBoxEx>("ucProductionSN").InputText == "G2612-01"));
+            Settle();
         }
 
         /// <summary>Saves the roll shown through the confirm dialog, and gives its id.</summary>
@@ -212,6 +264,7 @@ namespace touch.Tests
             Answer(Dialog<FrmConform>(), DialogResult.OK);
             Assert.True(WaitFor(() => remark.Text.StartsWith("新增成功")), "not saved: " + remark.Text);
             string text = On(() => remark.Text);
+            Settle();
             return int.Parse(text.Substring(text.IndexOf('[') + 1, text.IndexOf(']') - text.IndexOf('[') - 1));
         }
     }
