@@ -218,6 +218,7 @@ namespace touch.Tests
             UI.Click(UI.Ctl<Button>("butBag"));
             UI.Answer(UI.Dialog<FrmDialog>(), DialogResult.OK);
             Assert.True(UI.WaitFor(() => Commons.getCheck(last.ToString()).Result.code == "-1" && Commons.getCheck(chosen.ToString()).Result.code == "-1", 10000, false), "the roll list's rows were not deleted");
+            UI.Settle();
             Assert.Equal(listed.Where(id => id != chosen && id != last), Ids("bagGrid"));
             TapEmptyRowThenDelete("bagGrid", "butBag");
 
@@ -229,10 +230,26 @@ namespace touch.Tests
             UI.Click(UI.Ctl<Button>("butDelete"));
             UI.Answer(UI.Dialog<FrmDialog>(), DialogResult.OK);
             Assert.True(UI.WaitFor(() => Commons.getCheck(kept.ToString()).Result.code == "-1", 10000, false), "the query list's rows were not deleted");
+            UI.Settle();
             Assert.Empty(Ids("checkGrid"));
             Assert.All(listed, id => Assert.Equal("-1", Commons.getCheck(id.ToString()).Result.code));
             TapEmptyRowThenDelete("checkGrid", "butDelete");
             UI.On(() => { UI.Ctl<UCTextBoxEx>("queBillcode").InputText = ""; UI.Ctl<TabControl>("tabControl1").SelectedIndex = 0; });
+
+            // a record that the back-end no longer has stays listed, and the error is shown
+            int gone = SaveRoll("25");
+            Query(gone);
+            Assert.Equal("0", Commons.delCheck(gone).Result.code);
+            foreach (string list in new[] { "checkGrid", "bagGrid" })
+            {
+                UI.On(() => { UI.Ctl<UCRollText>("ucRollRemark").Text = ""; UI.Ctl<TabControl>("tabControl1").SelectedIndex = list == "bagGrid" ? 0 : 1; });
+                Open(list, gone);
+                UI.Click(UI.Ctl<Button>(list == "bagGrid" ? "butBag" : "butDelete"));
+                UI.Answer(UI.Dialog<FrmDialog>(), DialogResult.OK);
+                Assert.True(UI.WaitFor(() => UI.Ctl<UCRollText>("ucRollRemark").Text == "发生错误没有这个唛头"), list);
+                Assert.Contains(gone, Ids(list));
+            }
+            UI.On(() => UI.Ctl<UCTextBoxEx>("queId").InputText = "");
         }
 
         [Fact]
@@ -275,9 +292,12 @@ namespace touch.Tests
             UI.On(() => UI.Invoke(machine.txtInput, "OnKeyDown", new KeyEventArgs(Keys.Return)));
             Assert.True(UI.WaitFor(() => Equals(ShownId(), id.ToString()) && machine.InputText == id.ToString() && Text("ucProductionSN") == "G2612-01"));
 
-            UI.On(() => machine.InputText = "999");
-            UI.Raise(machine, "SearchClick");
-            UI.Answer(UI.Dialog<Form>(f => f.Text == "没有找到这个条码"), DialogResult.OK);
+            foreach (string unknown in new[] { "999", "abc" })
+            {
+                UI.On(() => machine.InputText = unknown);
+                UI.Raise(machine, "SearchClick");
+                UI.Answer(UI.Dialog<Form>(f => f.Text == "没有找到这个条码"), DialogResult.OK);
+            }
             Assert.Equal((string)Commons.getCheck(id.ToString()).Result.data["checkCode"], Text("ucCheckCode"));
         }
 
@@ -292,6 +312,12 @@ namespace touch.Tests
             Assert.True(UI.WaitFor(() => UI.Ctl<UCRollText>("ucRollRemark").Text == "本缸已经完成"));
             Assert.True(UI.WaitFor(() => PrintTests.Printed().Substring(printed).Contains("=== 清单")));
             Assert.Contains("id=" + id + ";", PrintTests.Printed().Substring(printed));
+
+            UI.On(() => UI.Ctl<UCTextBoxEx>("ucProductionSN").InputText = "G2612-99");
+            Assert.True(UI.WaitFor(() => UI.Ctl<Label>("labBag").Text == "合计：0/0/0"));
+            UI.Settle();
+            UI.Click(UI.Ctl<UCBtnExt>("ucBtnFinish"));
+            Assert.True(UI.WaitFor(() => UI.Ctl<UCRollText>("ucRollRemark").Text == "当前缸列表没有数据，不能打印清单"));
         }
 
         [Fact]

@@ -69,12 +69,18 @@ namespace touch.Tests
                 {
                     Assert.Equal("12.34/米数", Counter("1", "01 03 04 04 D2 00 00 00 00"));
                     Assert.Equal("700.01/米数", Counter("8", "01 03 04 11 71 00 01 00 00"));
+                    Assert.Equal("-1.5/米数", Counter("1", "01 03 04 FF 6A FF FF 00 00"));
                     Assert.Equal("24/码数", Counter("4", "01 03 0A 09 60 00 00 00 00 00 00 00 02"));
                     Assert.Equal("12.35/码数", Counter("5", "01 03 16 00 01 00 00 00 00 00 00 00 00 00 00 00 00 00 00 00 00 00 00 30 39 00 00"));
                     Assert.Equal("12.35/米数", Counter("5", "07 01 03 16 00 00 00 00 00 00 00 00 00 00 00 00 00 00 00 00 30 39 00 00 00 00 00 00"));
+                    Assert.Equal("-12.34/码数", Counter("5", "01 03 16 00 01 00 00 00 00 00 00 00 00 00 00 00 00 00 00 00 00 FF FF CF CC 00 00"));
+                    // a frame that comes in two reads
+                    Assert.Equal("-12.34/码数", Counter("5", "01 03 16 00 01 00 00 00 00 00"));
+                    Assert.Equal("12.35/码数", Counter("5", "00 00 00 00 00 00 00 00 00 00 00 00 00 30 39 00 00"));
                     Assert.Equal("12.34/米数", Counter("6", "55 AA 02 00 02 00 04 D2"));
                     Assert.Equal("1.5/码数", Counter("6", "55 AA 02 00 11 00 00 0F"));
                     Assert.Equal("5.12/码数", Counter("7", "64 03 04 02 00 00 00 00 00 00"));
+                    Assert.Equal("-5.12/码数", Counter("7", "64 03 04 FE 00 FF FF 00 00 00"));
                     Assert.Equal("12.3/米数", Counter("0", " 12.3M"));
                     Assert.Equal("8.1/码数", Counter("0", "8.1Y"));
                     Assert.Equal("8.1/码数", Counter("0", "-1"));
@@ -122,7 +128,8 @@ namespace touch.Tests
             {
                 try
                 {
-                    Counter("0", "18.6M-PRINT");
+                    UI.On(() => UI.Ctl<UCTextBoxEx>("ucPatchCount").InputText = "0.6");
+                    Counter("0", "19.2M-PRINT");
                     Assert.True(UI.WaitFor(() => UI.Ctl<UCRollText>("ucRollRemark").Text.StartsWith("新增成功")));
                 }
                 finally

@@ -53,6 +53,10 @@ namespace touch.Tests
                 UI.Click(UI.Ctl<Button>("butLianxu"));
                 UI.Answer(UI.Dialog<FrmInputs>(), DialogResult.OK);
                 Assert.True(UI.WaitFor(() => (string)grid.Rows[0].Cells[4].Value == "5" && (string)grid.Rows[0].Cells[7].Value == "从10米到14米是疵点[破洞]"));
+                UI.On(() => UI.Ctl<UCLEDNums>("ucOncount").Value = "20");
+                UI.Click(UI.Ctl<Button>("butLianxu"));
+                UI.Answer(UI.Dialog<FrmInputs>(), DialogResult.Cancel);
+                Assert.Equal("5", UI.On(() => (string)grid.Rows[0].Cells[4].Value));
 
                 UI.On(() => { grid.ClearSelection(); grid.Rows[1].Selected = true; });
                 UI.Click(UI.Ctl<Button>("button1"));

@@ -21,7 +21,7 @@ namespace touch
         public static async Task<System.Collections.Generic.List<Bill>> getBillCode(string data)
         {
 
-            Result result = await AsyncRequestWebAPI2("", baseUrl + "touch/queryBill?query=" + data);
+            Result result = await AsyncRequestWebAPI2("", baseUrl + "touch/queryBill?query=" + Uri.EscapeDataString(data));
             System.Collections.Generic.List<Bill> bills = new System.Collections.Generic.List<Bill>();
             if (result.code == "0")
             {
@@ -36,7 +36,7 @@ namespace touch
         public static async Task<System.Collections.Generic.List<Item>> itemListQuery(string data)
         {
 
-            Result result = await AsyncRequestWebAPI2("", baseUrl + "touch/itemListQuery?type=-1&query=" + data);
+            Result result = await AsyncRequestWebAPI2("", baseUrl + "touch/itemListQuery?type=-1&query=" + Uri.EscapeDataString(data));
             System.Collections.Generic.List<Item> bills = new System.Collections.Generic.List<Item>();
             if (result.code == "0")
             {
@@ -69,7 +69,8 @@ namespace touch
         public static async Task<string> nextCode(string data)
         {
             Result result = await AsyncRequestWebAPI2("", baseUrl + "touch/nextCode?codename=" + data);
-            string code = "10001";
+            // No code when the back-end gives none: a made-up one could be handed out twice.
+            string code = "";
             if (result.code == "0")
             {
                 code = result.data.ToString();
@@ -82,7 +83,8 @@ namespace touch
         public static async Task<int> nextPibuCode(string codetype, string id, string billcode)
         {
             Result result = await AsyncRequestWebAPI2("", baseUrl + "touch/nextPibuCode?codetype=" + codetype + "&id=" + id + "&billcode=" + billcode);
-            int code = 1;
+            // 0 is no piece number: the back-end counts from 1.
+            int code = 0;
             if (result.code == "0")
             {
                 code = Convert.ToInt32(result.data.ToString());
@@ -394,9 +396,11 @@ namespace touch
                 string file = Environment.CurrentDirectory + "\\打印\\唛头\\" + sendData.GetValues("filename")[0] + ".grf";
                 string fileName = System.IO.Path.GetFileName(file);
 
-                FileStream fs = new FileStream(file, FileMode.Create, FileAccess.ReadWrite, FileShare.ReadWrite);
-                fs.Write(responseData, 0, responseData.Length);
-                fs.Close();
+                using (FileStream fs = new FileStream(file, FileMode.Create, FileAccess.ReadWrite, FileShare.ReadWrite))
+                {
+                    fs.Write(responseData, 0, responseData.Length);
+                    fs.Close();
+                }
 
                 Result tmp = new Result();
                 tmp.code = "0";
@@ -456,32 +460,36 @@ namespace touch
             try
             {
                 var httpWebRequest = System.Net.WebRequest.Create(url) as HttpWebRequest;
-                HttpWebResponse response = httpWebRequest.GetResponse() as HttpWebResponse;
-                long fileTotalSize = Convert.ToInt64(response.GetResponseHeader("Content-Length"));
-
-                System.IO.Stream stream = response.GetResponseStream();
-                System.IO.Stream fs = new System.IO.FileStream(path, System.IO.FileMode.Create);
-                // 把 Internet 流的内容写入到本地文件流中
-                byte[] bArr = new byte[1024];
-                long fileCurrentSize = 0;
-                long size = stream.Read(bArr, 0, bArr.Length);
-                while (size > 0)
+                // The response and both streams are closed also when a read or a write fails.
+                using (HttpWebResponse response = httpWebRequest.GetResponse() as HttpWebResponse)
+                using (System.IO.Stream stream = response.GetResponseStream())
+                using (System.IO.Stream fs = new System.IO.FileStream(path, System.IO.FileMode.Create))
                 {
-                    fs.Write(bArr, 0, (int)size);
+                    // -1 when the server sends no Content-Length (a chunked answer).
+                    long fileTotalSize = response.ContentLength;
 
-                    if (callback != null)
+                    // 把 Internet 流的内容写入到本地文件流中
+                    byte[] bArr = new byte[1024];
+                    long fileCurrentSize = 0;
+                    long size = stream.Read(bArr, 0, bArr.Length);
+                    while (size > 0)
                     {
-                        fileCurrentSize += size;
-                        callback(fileCurrentSize, fileTotalSize);
+                        fs.Write(bArr, 0, (int)size);
+
+                        if (callback != null)
+                        {
+                            fileCurrentSize += size;
+                            callback(fileCurrentSize, fileTotalSize);
+                        }
+
+                        size = stream.Read(bArr, 0, bArr.Length);
                     }
 
-                    size = stream.Read(bArr, 0, bArr.Length);
+                    //按顺序关闭所有文档
+                    fs.Close();
+                    stream.Close();
+                    return path;
                 }
-
-                //按顺序关闭所有文档
-                fs.Close();
-                stream.Close();
-                return path;
             }
             catch(Exception ex)
             {

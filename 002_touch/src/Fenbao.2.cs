@@ -165,10 +165,12 @@ namespace touch
         private void setCommData(object sender, ElapsedEventArgs e)
         {
             // Every 500 ms tick starts a new thread for the length counter, so a slow serial reply
-            // does not hold up the timer thread.
+            // does not hold up the timer thread. A tick that finds the last poll still waiting for
+            // its reply is skipped, so no two polls share the port; the reply is decoded on the
+            // form's thread.
             Thread thread = new Thread((obj) =>
             {
-               
+                if (!Monitor.TryEnter(SP)) return;
                 string comType = ini.readIni("InputMode", "1");
                 String str = "";
                 if ("1".Equals(comType))
@@ -208,7 +210,15 @@ namespace touch
                     str = SP.SendDataAsync("", true);
                     str = SP.Com_DataReceived2(null, null);
                 }
-                getCommData(str);
+                Monitor.Exit(SP);
+                if (InvokeRequired)
+                {
+                    BeginInvoke(new ShowDelegate(getCommData), new object[] { str });
+                }
+                else
+                {
+                    getCommData(str);
+                }
             });
             thread.Start();
            
@@ -234,7 +244,7 @@ namespace touch
         /// <param name="s"></param>
         private void getChenData(string s)
         {
-            string comType = ini.readIni("CHENInputMode", "1");
+            string comType = ini.readIni("CHENInputMode", "0");
             string format = ini.readIni("dispFormatChen", "0.00");
             double bili1 = Convert.ToDouble(ini.readIni("BiliC", "1"));
             double bili2 = Convert.ToDouble(ini.readIni("BiliD", "1"));
@@ -406,14 +416,14 @@ namespace touch
                     // Example: bytes[6]=0x01, bytes[3]=0x02, bytes[4]=0x03 give 65536 + 512 + 3 =
                     // 66051, then 660.51 after the division below.
                     num = 65536 * a1 + 256 * a2 + a3;
-                    num = num / 100;
                     // A set high bit in bytes[5] marks the reading as negative. The 24-bit value
                     // is then negated as a two's complement: XOR with 0xFFFFFF, add one, and flip
-                    // the sign.
+                    // the sign, before the division.
                     if (!(a0 < 128))
                     {
                         num = 0 - (((long)num ^ 16777215L) + 1L);
                     }
+                    num = num / 100;
                     if (ucOncount.InvokeRequired)
                     {
                         // The display is written here with a further division by 100. The common
@@ -452,8 +462,8 @@ namespace touch
             {
                 if ("-1" == s) return;
                 byte[] ss = SP.strToHexByte(s);
-                // okList is shared across timer ticks, and each tick runs on its own thread, so
-                // the buffer is only touched under this lock.
+                // okList is shared across timer ticks, so the buffer is only touched under this
+                // lock.
                 lock(this)
                     ss = bytesSplitAndJoin(ss, 27);
                 if (ss.Length > 26) {
@@ -482,11 +492,11 @@ namespace touch
                     // Example: a2=0x00, a1=0x30, a0=0x39 give 12345, which becomes 12.345 after
                     // the division by 1000.
                     num = 65536 * a2 + 256 * a1 + a0;
-                    num = num / 1000;
                     if (!(a3 < 128))
                     {
                         num = 0 - (((long)num ^ 16777215L) + 1L);
                     }
+                    num = num / 1000;
                 }
                 else
                 {
@@ -562,11 +572,11 @@ namespace touch
                     a1 = bytes[3];
                     a0 = bytes[4];
                     num = 65536 * a2 + 256 * a1 + a0;
-                    num = num / 100;
                     if (!(a3 < 128))
                     {
                         num = 0 - (((long)num ^ 16777215L) + 1L);
                     }
+                    num = num / 100;
                 }
             } 
             else if ("0" == comType)
@@ -641,12 +651,12 @@ namespace touch
         {
             if (bytes.Length == 0) return bytes;
             okList = okList.Concat(bytes.ToList()).ToList();
-            // Leading bytes are dropped until the buffer starts with 0x01 0x03 and holds at least
-            // dataLen bytes. Example: with a buffer of 05 01 03 … (28 bytes), one byte is dropped
-            // and the frame starts at 01 03.
+            // Leading bytes are dropped until the buffer starts with 0x01 0x03; a frame that has
+            // only begun is kept for the next read. Example: with a buffer of 05 01 03 … (28
+            // bytes), one byte is dropped and the frame starts at 01 03.
             for(int i=0;i<okList.Count-1;i++)
             {
-                if(okList[0] == (byte)0x01 && okList.Count>=dataLen && okList[1] == (byte)0x03)
+                if(okList[0] == (byte)0x01 && okList[1] == (byte)0x03)
                 {
                     break;
                 }

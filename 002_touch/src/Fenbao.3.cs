@@ -104,6 +104,12 @@ namespace touch
                     return false;
                 }
             }
+            else
+            {
+                // Without the dialog the count is saved as the dialog saves it: less the patch, by
+                // the coefficient, so that showing it again (count plus patch) gives the reading.
+                check.oncount = selbevelRound((check.oncount - check.patchcount) * xishu, "dispFormat");
+            }
             sumcheckDetailGrid1();
                 check.grade = getGrade();
             var ls = new List<checkDetail>();
@@ -248,7 +254,8 @@ namespace touch
 
             FrmInputs inputs = new FrmInputs("输入当前米数", new string[] { "当前米数" }, dicInput, null, null, null, dicDefval);
             inputs.BackColor = Color.Red;
-            inputs.ShowDialog();
+            if (inputs.ShowDialog() != DialogResult.OK)
+                return;
             currentMeter = Convert.ToDouble(inputs.Values[0]);
             if (currentMeter == 0)
                 return;
@@ -518,27 +525,32 @@ namespace touch
             }
         }
 
-        private void butBag_Click(object sender, EventArgs e)
+        private async void butBag_Click(object sender, EventArgs e)
         {
             if (bagGrid.SelectedRows.Count > 0)
             {
                if( FrmDialog.ShowDialog(this, "是否确定要删除唛头？","删除唛头",true,true,false,true
                     )== DialogResult.OK)
                 {
+                    // A row leaves the list only when the back-end has deleted its record.
+                    string msg = "删除成功";
                     foreach (DataGridViewRow row in bagGrid.SelectedRows)
                     {
                         if (row.IsNewRow == false)
                         {
                             Console.WriteLine(row);
-                            Commons.delCheck(Convert.ToInt32(((Newtonsoft.Json.Linq.JValue)row.Cells[0].Value).Value));
-                            bagGrid.Rows.Remove(row);
+                            var r = await Commons.delCheck(Convert.ToInt32(((Newtonsoft.Json.Linq.JValue)row.Cells[0].Value).Value));
+                            if (r.code == "0")
+                                bagGrid.Rows.Remove(row);
+                            else
+                                msg = "发生错误" + r.msg;
                            
                         }
                             
 
 
                     }
-                    ucRollRemark.Text = "删除成功";
+                    ucRollRemark.Text = msg;
                 } 
               
             }
@@ -595,24 +607,28 @@ namespace touch
             }
         }
 
-        private void butDelete_Click(object sender, EventArgs e)
+        private async void butDelete_Click(object sender, EventArgs e)
         {
             if (checkGrid.SelectedRows.Count > 0)
             {
                 if (FrmDialog.ShowDialog(this, "是否确定要批量删除唛头？", "批量删除唛头", true, true, false, true
                      ) == DialogResult.OK)
                 {
+                    string msg = "删除成功";
                     foreach (DataGridViewRow row in checkGrid.SelectedRows)
                     {
                         if (row.IsNewRow == false)
                         {
                             Console.WriteLine(row);
-                            Commons.delCheck(Convert.ToInt32(((Newtonsoft.Json.Linq.JValue)row.Cells[0].Value).Value));
-                            checkGrid.Rows.Remove(row);
+                            var r = await Commons.delCheck(Convert.ToInt32(((Newtonsoft.Json.Linq.JValue)row.Cells[0].Value).Value));
+                            if (r.code == "0")
+                                checkGrid.Rows.Remove(row);
+                            else
+                                msg = "发生错误" + r.msg;
 
                         }
                     }
-                    ucRollRemark.Text = "删除成功";
+                    ucRollRemark.Text = msg;
                 }
 
             }

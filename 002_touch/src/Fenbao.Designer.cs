@@ -79,7 +79,9 @@ namespace touch
             ini.writeIni("TOUCH", "InputPosition-checknet", ss);
             if (HZH_Controls.Forms.FrmDialog.ShowDialog(this, "是否确定重启应用？", "重启应用") == DialogResult.OK)
             {
-                System.Environment.Exit(0);
+                // Closing first saves what FormClosed saves (the column layouts).
+                Close();
+                Application.Restart();
             }
         }
         void initPostion()
@@ -127,7 +129,9 @@ namespace touch
 
             if (HZH_Controls.Forms.FrmDialog.ShowDialog(this, "是否确定重启应用？", "重启应用") == DialogResult.OK)
             {
-                System.Environment.Exit(0);
+                // Closing first saves what FormClosed saves (the column layouts).
+                Close();
+                Application.Restart();
             }
         }
 
@@ -198,8 +202,9 @@ namespace touch
 
         private async System.Threading.Tasks.Task barcodeChange(string text)
         {
-            long id = Convert.ToInt32(text);
-            Result result = await Commons.getCheckFill("99", id);
+            // A code that is not a number is no label's id, so it is reported as not found.
+            long id;
+            Result result = long.TryParse(text, out id) ? await Commons.getCheckFill("99", id) : Result.error(text);
             if (result.code == "0")
             {
                 Dictionary<string, object> dic = Commons.DeserializeStringToDictionary<string, object>(Convert.ToString(result.data));
@@ -246,9 +251,9 @@ namespace touch
         private async void ucBagMachine_SearchClick(object sender, System.EventArgs e)
         {
 
-            if (ucBagMachine.InputText.IndexOf("?") > 0)
+            Uri uri;
+            if (ucBagMachine.InputText.IndexOf("?") > 0 && Uri.TryCreate(ucBagMachine.InputText, UriKind.Absolute, out uri))
             {
-                Uri uri = new Uri(ucBagMachine.InputText);
                 var queryParams = System.Web.HttpUtility.ParseQueryString(uri.Query);
                 ucBagMachine.InputText = queryParams["id"];
             }
@@ -260,9 +265,9 @@ namespace touch
             if (e.KeyCode== Keys.Return)
             {
 
-                if (ucBagMachine.InputText.IndexOf("?") > 0)
+                Uri uri;
+                if (ucBagMachine.InputText.IndexOf("?") > 0 && Uri.TryCreate(ucBagMachine.InputText, UriKind.Absolute, out uri))
                 {
-                    Uri uri = new Uri(ucBagMachine.InputText);
                     var queryParams = System.Web.HttpUtility.ParseQueryString(uri.Query);
                     ucBagMachine.InputText = queryParams["id"];
                 }
@@ -286,7 +291,9 @@ namespace touch
                 //打印本缸清单
                 if (ini.readIni("TOUCH", "本缸完成打印清单", "").Equals("0"))
                 {
-                    int checkid = Convert.ToInt32((bagGrid.Rows[0].Cells[0].Value as JValue).Value);
+                    // An empty list has no row, or only its empty new row, which gives 0.
+                    JValue first = bagGrid.Rows.Count > 0 ? bagGrid.Rows[0].Cells[0].Value as JValue : null;
+                    int checkid = first == null ? 0 : Convert.ToInt32(first.Value);
                     if (checkid > 0)
                     {
                         printBill("清单", checkid);
@@ -299,7 +306,7 @@ namespace touch
             }
             else
             {
-                System.Windows.Forms.MessageBox.Show("本缸完成出错了", result.msg);
+                System.Windows.Forms.MessageBox.Show(result.msg, "本缸完成出错了");
             }
         }
 

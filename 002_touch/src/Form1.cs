@@ -71,7 +71,9 @@ namespace touch
             ini.writeIni("TOUCH", "InputPosition-checknet", result);
             if (FrmDialog.ShowDialog(this, "是否确定重启应用？", "重启应用") == DialogResult.OK)
             {
-                Environment.Exit(0);
+                // Closing first saves what FormClosed saves (the column layouts).
+                Close();
+                Application.Restart();
             }
         }
 
@@ -135,7 +137,9 @@ namespace touch
             ini.writeIni("TOUCH", "InputPosition-checknet", "");
             if (FrmDialog.ShowDialog(this, "是否确定重启应用？", "重启应用") == DialogResult.OK)
             {
-                Environment.Exit(0);
+                // Closing first saves what FormClosed saves (the column layouts).
+                Close();
+                Application.Restart();
             }
         }
 
@@ -218,10 +222,9 @@ namespace touch
         /// <returns></returns>
         private async System.Threading.Tasks.Task barcodeChange(string text)
         {
-            // Convert.ToInt32 throws on empty or non-numeric barcodes and on values above
-            // Int32.MaxValue, even though the id is held as a long.
-            long id = Convert.ToInt32(text);
-            var result = await Commons.getCheckFill("99", id);
+            // An empty or non-numeric barcode is no label's id, so it is reported as not found.
+            long id;
+            var result = long.TryParse(text, out id) ? await Commons.getCheckFill("99", id) : Result.error(text);
             if (result.code == "0")
             {
                 // Each key of the response is treated as a control name, except itemid and
@@ -308,8 +311,9 @@ namespace touch
                 if(this.ini.readIni("TOUCH", "本缸完成打印清单", "").Equals("0"))
                 {
                     // The first cell of the first row is taken as the check id, and an empty grid
-                    // gives 0, which stops the print.
-                    var checkid = bagGrid.Rows.Count > 0 ? Convert.ToInt32(((JValue)bagGrid.Rows[0].Cells[0].Value).Value) : 0;
+                    // (no row, or only its empty new row) gives 0, which stops the print.
+                    var first = bagGrid.Rows.Count > 0 ? bagGrid.Rows[0].Cells[0].Value as JValue : null;
+                    var checkid = first == null ? 0 : Convert.ToInt32(first.Value);
                     if (checkid>0)
                     {
                         this.printBill("清单", checkid);
@@ -321,7 +325,7 @@ namespace touch
             }
             else
             {
-                MessageBox.Show("本缸完成出错了", result.msg);
+                MessageBox.Show(result.msg, "本缸完成出错了");
             }
         }
 
