@@ -25,8 +25,9 @@ namespace touch.Tests
         public FormFixture()
         {
             // Each back-end call blocks a pool thread on a WebClient call that, under Mono, needs further
-            // pool threads to finish. Deleting many rows at once starts one per row, and with as many
-            // threads as cores Mono took up to 10 s to add threads, so a test's wait could end first.
+            // pool threads to finish. Where several run at once (an order's lines, template and totals,
+            // beside a test's own checks), with as many threads as cores Mono took up to 10 s to add
+            // threads, so a test's wait could end first.
             ThreadPool.SetMinThreads(32, 32);
             string here = new Uri(typeof(FormFixture).Assembly.CodeBase).LocalPath;
             here = Path.GetDirectoryName(here);
