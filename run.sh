@@ -10,5 +10,5 @@ if [ -z "${DISPLAY:-}" ]; then
   export DISPLAY=:99
   for i in $(seq 50); do [ -e /tmp/.X11-unix/X99 ] && break; sleep 0.1; done
 fi
-cd 002_touch/bin/Debug/net48
+cd touch/bin/Debug/net48
 MONO_IOMAP=all LD_PRELOAD="$preload" exec mono touch.exe

@@ -33,9 +33,9 @@ namespace touch.Tests
             here = Path.GetDirectoryName(here);
             Environment.CurrentDirectory = here;
             string root = here;
-            while (!Directory.Exists(Path.Combine(root, "002_touch")))
+            while (!Directory.Exists(Path.Combine(root, "touch")))
                 root = Path.GetDirectoryName(root);
-            File.Copy(Path.Combine(root, "002_touch", "touch.ini"), "touch.ini", true);
+            File.Copy(Path.Combine(root, "touch", "touch.ini"), "touch.ini", true);
             File.Delete("printout.txt");
             var ui = new Thread(() =>
             {

@@ -1,5 +1,5 @@
 // Stand-in for the SqlSugar ORM, which is not served here: only the two mapping attributes that
-// 001_SDbModels puts on its table models.
+// SDbModels puts on its table models.
 using System;
 
 namespace SqlSugar
