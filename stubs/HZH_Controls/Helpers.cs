@@ -57,9 +57,4 @@ namespace HZH_Controls.Controls
 
         public ContentAlignment TextAlign { get; set; } = ContentAlignment.MiddleCenter;
     }
-
-    /// <summary>Column style holder; the program only creates one.</summary>
-    public class DataGridViewColumnStyle
-    {
-    }
 }

@@ -14,7 +14,6 @@ using System.Threading;
 using System.Threading.Tasks;
 using System.Windows.Forms;
 using touch.tools;
-using static touch.Fenbao;
 
 namespace touch
 {
@@ -231,7 +230,7 @@ namespace touch
         {
             // A setting enables its feature only when it reads exactly "0"; "1", an empty value or
             // any other text all return false and leave the control disabled.
-            return str == "0" ? true : false;
+            return str == "0";
         }
 
         private void runInBackground(TBackFn fn)
@@ -257,7 +256,7 @@ namespace touch
         {
             // Idle poll interval in milliseconds: the loop sleeps 100 ms after every pass,
             // including passes that ran a job, so queued jobs start at least 100 ms apart.
-            const int _ = 100;
+            const int idleMilliseconds = 100;
             while (true)
             {
                 TBackFn fn = null;
@@ -278,13 +277,12 @@ namespace touch
                     fn().GetAwaiter().GetResult();
                 }
 
-                Thread.Sleep(_);
+                Thread.Sleep(idleMilliseconds);
             }
         }
 
         private void initGrid()
         {
-            Fenbao that = this;
             List<HZH_Controls.Controls.DataGridViewColumnEntity> source = new List<HZH_Controls.Controls.DataGridViewColumnEntity>();
             string cols = Commons.ini.readIni("billColstr", "");
             // An empty setting and the literal text "null" both fall back to the built-in columns.
@@ -407,20 +405,11 @@ namespace touch
                 // job, has been handed to the UI thread, so m_is_loading stays true until both
                 // startup fetches have finished.
                 Thread.Sleep(100);
-                that.m_is_loading = false;
+                m_is_loading = false;
             });
             this.ucItem8.KeyItemSearch += itemListQuery;
 
             getLocalFiles();
-            //疵点
-            List<HZH_Controls.Controls.DataGridViewColumnEntity> source2 = new List<HZH_Controls.Controls.DataGridViewColumnEntity>();
-            source2.Add(new HZH_Controls.Controls.DataGridViewColumnEntity() { DataField = "bugname", HeadText = "疵点", TextAlign = ContentAlignment.MiddleLeft, Width = 120, WidthType = System.Windows.Forms.SizeType.Absolute });
-            source2.Add(new HZH_Controls.Controls.DataGridViewColumnEntity() { DataField = "bugposition", HeadText = "位置", Width = 80, WidthType = System.Windows.Forms.SizeType.Absolute });
-            source2.Add(new HZH_Controls.Controls.DataGridViewColumnEntity() { DataField = "bugcount", HeadText = "数量", Width = 60, WidthType = System.Windows.Forms.SizeType.Absolute });
-            source2.Add(new HZH_Controls.Controls.DataGridViewColumnEntity() { DataField = "bugscore", HeadText = "扣分", Width = 60, WidthType = System.Windows.Forms.SizeType.Absolute });
-            source2.Add(new HZH_Controls.Controls.DataGridViewColumnEntity() { DataField = "checkcode", HeadText = "工号", Width = 60, WidthType = System.Windows.Forms.SizeType.Absolute });
-            source2.Add(new HZH_Controls.Controls.DataGridViewColumnEntity() { DataField = "remark", HeadText = "备注", Width = 100, TextAlign = ContentAlignment.MiddleLeft, WidthType = System.Windows.Forms.SizeType.Absolute });
-            DataGridViewColumnStyle ss = new DataGridViewColumnStyle();
             this.checkDetailGrid1.AutoGenerateColumns = false;
         }
 
@@ -465,24 +454,21 @@ namespace touch
         {
             ucPanelBugs.Controls.Clear();
             var bugs = ini.readIni("bugs");
-            var char2 = ',';
-            var splits = bugs.Split(char2);
-            int y1 = 0;
-            int x1 = ucPanelBugs.Left;
+            var splits = bugs.Split(',');
+            int row = 0;
+            int panelLeft = ucPanelBugs.Left;
             // Number of buttons per column. For example, a panel 480 px high gives (480 - 40) / 44
             // = 10 rows, so button i goes in column i / 10. A panel shorter than 84 px gives 0
-            // rows, and the later i / k2 then divides by zero.
-            int k2 = (ucPanelBugs.Height - 40) / 44;
-            UCBtnExt[] BTN = new UCBtnExt[splits.Length];
+            // rows, and the later i / rows then divides by zero.
+            int rows = (ucPanelBugs.Height - 40) / 44;
             for (int i = 0; i < splits.Length; i++)
             {
-                BTN[i] = new UCBtnExt();
-                UCBtnExt s = BTN[i];
+                UCBtnExt s = new UCBtnExt();
                 s.lbl.AutoSize = true;
                 // The panel's Left position acts as a switch: at x = 0 the buttons are large (150
                 // px wide, 22 pt font, columns 160 px apart); anywhere else they are compact (80
                 // px wide, 14 pt font, columns 84 px apart).
-                s.BtnFont = new Font(s.Font.FontFamily, x1 == 0 ? 22 : 14);
+                s.BtnFont = new Font(s.Font.FontFamily, panelLeft == 0 ? 22 : 14);
                 // The '_' check needs a character before the first underscore. An entry with only
                 // one underscore makes the [2] index throw IndexOutOfRangeException.
                 if (splits[i].IndexOf('_') > 0)
@@ -497,19 +483,19 @@ namespace touch
                     s.Tag = "0";
                     s.TipsText = "0";
                 }
-                // The row counter wraps every k2 buttons, matching the column index i / k2, so
+                // The row counter wraps after that many rows, matching the column index i / rows, so
                 // each column fills from the top down.
-                if (y1 == k2)
+                if (row == rows)
                 {
-                    y1 = 0;
+                    row = 0;
                 }
-                s.Size = new Size(x1 == 0 ? 150 : 80, 40);
-                // Rows are placed 42 px apart while k2 is computed with 44 px per row, so the
+                s.Size = new Size(panelLeft == 0 ? 150 : 80, 40);
+                // Rows are placed 42 px apart while their number is computed with 44 px a row, so the
                 // buttons fit inside the panel height with some room to spare.
-                s.Location = new Point(15 + (x1 == 0 ? 160 : 84) * (i / k2), 40 + y1 * 42);
+                s.Location = new Point(15 + (panelLeft == 0 ? 160 : 84) * (i / rows), 40 + row * 42);
                 s.BtnClick += but_Click;
                 ucPanelBugs.Controls.Add(s);
-                y1++;
+                row++;
             }
         }
         /// <summary>
@@ -523,19 +509,16 @@ namespace touch
             // Layout is suspended only after Clear; the buttons are added while it is suspended
             // and laid out once at ResumeLayout.
             ucSelPanel2.SuspendLayout();
-            var bugs = ini.readIni(name);
-            var char2 = ',';
-            var splits = bugs.Split(char2);
-            int y1 = 0;
+            var options = ini.readIni(name);
+            var splits = options.Split(',');
+            int row = 0;
 
             // Rows come from the height of ucSelPanel, while the buttons go into ucSelPanel2, and
             // the rows start at y = 10 instead of 40.
-            int k2 = (ucSelPanel.Height - 40) / 44;
-            UCBtnExt[] BTN = new UCBtnExt[splits.Length];
+            int rows = (ucSelPanel.Height - 40) / 44;
             for (int i = 0; i < splits.Length; i++)
             {
-                BTN[i] = new UCBtnExt();
-                UCBtnExt s = BTN[i];
+                UCBtnExt s = new UCBtnExt();
                 if (splits[i].IndexOf('_') > 0)
                 {
                     s.BtnText = splits[i].Split('_')[0];
@@ -548,15 +531,15 @@ namespace touch
                     s.Tag = s;
                     s.TipsText = "0";
                 }
-                if (y1 == k2)
+                if (row == rows)
                 {
-                    y1 = 0;
+                    row = 0;
                 }
                 s.Size = new Size(79, 40);
-                s.Location = new Point(15 + 83 * (i / k2), 10 + y1 * 42);
+                s.Location = new Point(15 + 83 * (i / rows), 10 + row * 42);
                 s.BtnClick += (sender, e) => selPanelBut_Click(sender, e, name);
                 ucSelPanel2.Controls.Add(s);
-                y1++;
+                row++;
             }
             ucSelPanel2.ResumeLayout();
         }
