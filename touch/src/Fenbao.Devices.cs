@@ -177,17 +177,17 @@ namespace touch
                 {
                     // Each mode sends its own request bytes and then reads the reply. getCommData
                     // decodes the reply according to the same InputMode.
-                    str = SP.SendDataAsync("01 03 00 00 00 02 C4 0B", true);
+                    SP.SendDataAsync("01 03 00 00 00 02 C4 0B", true);
                     str = SP.Com_DataReceived2(null, null);
                 }
                 else if ("4" == comType)
                 {
-                    str = SP.SendDataAsync("01 03 00 00 00 05 85 C9", true);
+                    SP.SendDataAsync("01 03 00 00 00 05 85 C9", true);
                     str = SP.Com_DataReceived2(null, null);
                 }
                 else if ("5" == comType)
                 {
-                    str = SP.SendDataAsync("01 03 00 05 00 0B 14 0C", true);
+                    SP.SendDataAsync("01 03 00 05 00 0B 14 0C", true);
                     str = SP.Com_DataReceived2(null, null);
                 }
                 else if ("6" == comType)
@@ -197,17 +197,17 @@ namespace touch
                 }
                 else if ("7" == comType)
                 {
-                    str = SP.SendDataAsync("64 03 00 00 00 02 CD FE", true);
+                    SP.SendDataAsync("64 03 00 00 00 02 CD FE", true);
                     str = SP.Com_DataReceived2(null, null);
                 }
                 else if ("8" == comType)
                 {
-                    str = SP.SendDataAsync("01 03 03 F2 00 02 65 BC", true);
+                    SP.SendDataAsync("01 03 03 F2 00 02 65 BC", true);
                     str = SP.Com_DataReceived2(null, null);
                 }
                 else if ("0" == comType)
                 {
-                    str = SP.SendDataAsync("", true);
+                    SP.SendDataAsync("", true);
                     str = SP.Com_DataReceived2(null, null);
                 }
                 Monitor.Exit(SP);
@@ -327,14 +327,11 @@ namespace touch
                 byte[] bytes = SP.strToHexByte(s);
                 if (bytes.Length > 5)
                 {
-                    byte a0, a1, a2, a3;
-                    byte sum = bytes[5];
+                    byte a1, a2, a3;
                     a3 = bytes[4];
                     a2 = bytes[3];
                     a1 = bytes[2];
-                    a0 = bytes[1];
-                    // Bytes 2–4 carry the weight. bytes[1] and bytes[5] are read here but not used
-                    // in the value.
+                    // Bytes 2–4 carry the weight.
                     num = ParseBCD(a1, a2, a3);
                     num = num / 100;
                 } 
@@ -442,7 +439,6 @@ namespace touch
                 byte[] bytes = SP.strToHexByte(s);
                 if (bytes.Length > 12)
                 {
-                    long a0 = bytes[1];
                     long a2 = bytes[3];
                     long a3 = bytes[4];
                     num = 256 * a2 + a3;
@@ -461,32 +457,32 @@ namespace touch
             else if ("5" == comType)
             {
                 if ("-1" == s) return;
-                byte[] ss = SP.strToHexByte(s);
+                byte[] frame = SP.strToHexByte(s);
                 // okList is shared across timer ticks, so the buffer is only touched under this
                 // lock.
                 lock(this)
-                    ss = bytesSplitAndJoin(ss, 27);
-                if (ss.Length > 26) {
+                    frame = bytesSplitAndJoin(frame, 27);
+                if (frame.Length > 26) {
                     long a0,a1,a2,a3;
-                    long a4 = ss[4];
+                    long a4 = frame[4];
                     // Byte 4 selects the unit, and each unit reads its count from its own four
                     // bytes: 21–24 or 17–20.
                     if (a4 == 1)
                     {
                         labText.Text = "码数";
-                        a3 = ss[21];
-                        a2 = ss[22];
-                        a1 = ss[23];
-                        a0 = ss[24];
+                        a3 = frame[21];
+                        a2 = frame[22];
+                        a1 = frame[23];
+                        a0 = frame[24];
                     }
                     else
                     {
                         labText.Text = "米数";
 
-                        a3 = ss[17];
-                        a2 = ss[18];
-                        a1 = ss[19];
-                        a0 = ss[20];
+                        a3 = frame[17];
+                        a2 = frame[18];
+                        a1 = frame[19];
+                        a0 = frame[20];
                     }
 
                     // Example: a2=0x00, a1=0x30, a0=0x39 give 12345, which becomes 12.345 after
@@ -515,12 +511,9 @@ namespace touch
                 {
                     byte[] index = new byte[1];
                     long a0 = 0, a1 = 0, a2 = 0;
-                    long a3 = 0; 
-                    a0 = data[4];
                     a2 = data[7];
                     a1 = data[6];
                     a0 = data[5];
-                    // a0 is read from data[5]; the earlier read from data[4] is overwritten.
                     num = 65536 * a0 + 256 * a1 + a2;
                     index[0] = data[4];
                     // BitConverter.ToString of one byte gives two hex digits. The first digit
@@ -688,7 +681,7 @@ namespace touch
         }
         private void setLed3(string strshow)
         {
-            ((UCCombox)ucBillCode).txtInput.Text = strshow;
+            ucBillCode.txtInput.Text = strshow;
         }
         void clearzero()
         {
@@ -810,7 +803,6 @@ namespace touch
                 ucPatchCount.InputText = "0";
                 conform.ucPatchCount22.Num = Decimal.Zero;
                 conform.ucPatchCount33.Num = Decimal.Zero;
-                string item11 = Utils.toDouble(ini.readIni("重量加减", "0")).ToString();
             }
 
             // The counter is zeroed only while polling is running, that is, not while an existing
@@ -912,7 +904,6 @@ namespace touch
                 // template is then remembered as the next default.
                 if (!"".Equals(ucOncount.Tag) && Convert.ToInt32(ucOncount.Tag) > 0)
                 {
-                    Commons comm = new Commons();
                     printBill((string)sender, Convert.ToInt32(ucOncount.Tag));
                     ini.writeIni("批发管家", "PrintTemplate-checklist", (string)sender);
                 }
@@ -961,7 +952,6 @@ namespace touch
             {
                 if (!"".Equals(ucOncount.Tag) && Convert.ToInt32(ucOncount.Tag) > 0)
                 {
-                    Commons comm = new Commons();
                     printBill((string)sender, Convert.ToInt32(ucOncount.Tag));
                     ini.writeIni("批发管家", "PrintTemplate-check", (string)sender);
                 }
@@ -994,7 +984,6 @@ namespace touch
             {
                 if (!"".Equals(ucOncount.Tag) && Convert.ToInt32(ucOncount.Tag) > 0)
                 {
-                    Commons comm = new Commons();
                     printBill(ini.readIni("批发管家", "PrintTemplate-check","条形码"), Convert.ToInt32(ucOncount.Tag));
                 }
                 ucOncount.Tag = 0;
