@@ -168,7 +168,7 @@ namespace touch.Tests
         [Fact]
         public void Rounding_follows_the_round_setting_and_the_piece_number_counts_on_locally_without_codeDESC_0()
         {
-            Func<double, double> round = d => (double)UI.Call("selbevelRound", d, "dispFormat");
+            Func<double, double> round = d => (double)UI.Call("roundToFormat", d, "dispFormat");
             UI.SetIni("round", "1");
             Assert.Equal(1.24, round(1.231));
             UI.SetIni("round", "3");

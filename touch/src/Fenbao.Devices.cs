@@ -617,7 +617,7 @@ namespace touch
             // biliA/biliB scale the reading. Example: with biliA=2 and biliB=1, a reading of 10
             // becomes 20. biliB must not be 0.
             num = num * bili1 / bili2;
-            num = selbevelRound(num, "dispFormat");
+            num = roundToFormat(num, "dispFormat");
             if (ucOncount.InvokeRequired)
             {
                 ucOncount.Invoke(new ShowDelegate(setLed), new object[] { num.ToString() });

@@ -7,10 +7,7 @@ using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Windows.Forms;
-using System.Web.UI.WebControls;
-using System.Runtime.Remoting.Contexts;
 using System.Threading.Tasks;
-using Size = System.Drawing.Size;
 using touch.tools;
 
 namespace touch
@@ -72,10 +69,6 @@ namespace touch
                conform.ucOncount2.InputText = ucOncount.Value;
                 conform.ucCutCount2_TextChanged(null, null);
             }
-            else
-            {
-
-            }
             var xishu= touch.tools.Utils.toDouble( ucTextBoxEx7.InputText );
              xishu =(xishu == 0 ? 1 : xishu);
 
@@ -84,17 +77,16 @@ namespace touch
             if (confirm)
             {
                 conform.width = ucItem6.InputText;
-                var i = conform.ShowDialog(this);
-                if (i == DialogResult.OK)
+                if (conform.ShowDialog(this) == DialogResult.OK)
                 {
                     ucOncount.Value = Convert.ToString(Convert.ToDouble(conform.ucOncount2.InputText));
                     ucCutCount.Value = conform.ucCutCount2.InputText;
                     ucPatchCount.InputText = conform.ucPatchCount22.Num.ToString();
                     printNum = conform.ucPrintNum.Num;
                     check.oncount = (touch.tools.Utils.toDouble(ucOncount.Value) - touch.tools.Utils.toDouble(ucPatchCount.InputText)) * xishu;
-                    check.oncount = selbevelRound(check.oncount, "dispFormat");
+                    check.oncount = roundToFormat(check.oncount, "dispFormat");
                     check.cutcount = (touch.tools.Utils.toDouble(ucCutCount.Value) - touch.tools.Utils.toDouble(conform.ucPatchCount33.Num.ToString()));
-                    check.cutcount = selbevelRound(check.cutcount, "dispFormatChen");
+                    check.cutcount = roundToFormat(check.cutcount, "dispFormatChen");
                     check.patchcount = touch.tools.Utils.toDouble(ucPatchCount.InputText);
                     check.patchcount2 = touch.tools.Utils.toDouble(conform.ucPatchCount33.Num.ToString());
 
@@ -108,7 +100,7 @@ namespace touch
             {
                 // Without the dialog the count is saved as the dialog saves it: less the patch, by
                 // the coefficient, so that showing it again (count plus patch) gives the reading.
-                check.oncount = selbevelRound((check.oncount - check.patchcount) * xishu, "dispFormat");
+                check.oncount = roundToFormat((check.oncount - check.patchcount) * xishu, "dispFormat");
             }
             sumcheckDetailGrid1();
                 check.grade = getGrade();
@@ -116,16 +108,16 @@ namespace touch
             checkDetailGrid1.FirstDisplayedScrollingRowIndex = checkDetailGrid1.Rows.Count - 1;
             foreach (DataGridViewRow row in checkDetailGrid1.Rows)
             {
-                var i = new checkDetail();
-                i.bugname = Convert.ToString(row.Cells[0].Value);
-                i.bugposition = Convert.ToString(row.Cells[3].Value);
-                i.bugcount = Convert.ToString(row.Cells[4].Value);
-                i.bugscore = Convert.ToString(row.Cells[5].Value);
-                i.checkcode = Convert.ToString(row.Cells[6].Value);
-                i.remark = Convert.ToString(row.Cells[7].Value);
-                if(!"".Equals( i.bugname ))
+                var detail = new checkDetail();
+                detail.bugname = Convert.ToString(row.Cells[0].Value);
+                detail.bugposition = Convert.ToString(row.Cells[3].Value);
+                detail.bugcount = Convert.ToString(row.Cells[4].Value);
+                detail.bugscore = Convert.ToString(row.Cells[5].Value);
+                detail.checkcode = Convert.ToString(row.Cells[6].Value);
+                detail.remark = Convert.ToString(row.Cells[7].Value);
+                if(!"".Equals( detail.bugname ))
                 {
-                    ls.Add(i);
+                    ls.Add(detail);
                 }
             }
             ControlHelper.ThreadRunExt(this, () =>
@@ -156,7 +148,7 @@ namespace touch
             timer.Enabled = true;
             return true;
         }
-        private double selbevelRound(double t,string pDispFormat= "dispFormat")
+        private double roundToFormat(double t,string pDispFormat= "dispFormat")
         {
             var str = ini.readIni(pDispFormat, "0.00");
             int adds = str.Length - 2;
@@ -166,13 +158,13 @@ namespace touch
             var roundType = ini.readIni("round","2");
             if (roundType =="1")
             {
-                return Convert.ToDouble(Utils.RoundUp(t.ToDecimal(),  (sbyte)xiaoshudian));
+                return Convert.ToDouble(Utils.RoundUp(t.ToDecimal(), xiaoshudian));
             }
             else if (roundType == "3")
             {
-                return Convert.ToDouble(Utils.RoundDown(t.ToDecimal(),  (sbyte)xiaoshudian));
+                return Convert.ToDouble(Utils.RoundDown(t.ToDecimal(), xiaoshudian));
             }
-            return Convert.ToDouble(Utils.RoundEx(t.ToDecimal(), (sbyte)xiaoshudian));
+            return Convert.ToDouble(Utils.RoundEx(t.ToDecimal(), xiaoshudian));
          }
 
         private async void getSumCheck(long billDetailid,string taskNo)
@@ -470,8 +462,8 @@ namespace touch
             {
                 if (r.data is Newtonsoft.Json.Linq.JObject)
                 {
-                    var l = (Newtonsoft.Json.Linq.JObject)r.data;
-                    Commons.FillRecordToReport(Report, l);
+                    var record = (Newtonsoft.Json.Linq.JObject)r.data;
+                    Commons.FillRecordToReport(Report, record);
                 }
                 else
                 {
@@ -502,7 +494,7 @@ namespace touch
                     }
                 }
                 
-                    labBag.Text = "合计：" + Convert.ToString(Convert.ToInt32(bagGrid.Rows.Count) - Convert.ToInt32(1)) + "/" + sumCount + "/" + sumCount2;
+                    labBag.Text = "合计：" + Convert.ToString(bagGrid.Rows.Count - 1) + "/" + sumCount + "/" + sumCount2;
                  
             }
             else
@@ -572,7 +564,7 @@ namespace touch
                         sumCount += Convert.ToDouble(((Newtonsoft.Json.Linq.JValue)row.Cells[4].Value).Value);
                     }
                 }
-                labSum.Text = "合计：" + sumCount + "/" + Convert.ToString(Convert.ToInt32(checkGrid.Rows.Count) - Convert.ToInt32(1));
+                labSum.Text = "合计：" + sumCount + "/" + Convert.ToString(checkGrid.Rows.Count - 1);
             }
 
             
@@ -687,7 +679,7 @@ namespace touch
                   Newtonsoft.Json.Linq.JArray  oArray = (Newtonsoft.Json.Linq.JArray)r.data;
                 foreach (Newtonsoft.Json.Linq.JObject o in oArray)
                 {
-                    var detail = ((Newtonsoft.Json.Linq.JToken)o).ToObject<checkDetail>();
+                    var detail = o.ToObject<checkDetail>();
                     DataGridViewRow newRow = new DataGridViewRow();
                     foreach (DataGridViewColumn c in checkDetailGrid1.Columns)
                     {
@@ -747,14 +739,13 @@ namespace touch
 
         private async  void ucBtnExt5_BtnClick(object sender, EventArgs e)
         {
-            var conform = new FrmPass();
-            var i = conform.ShowDialog(this);
-            if (i == DialogResult.OK)
+            var passDialog = new FrmPass();
+            if (passDialog.ShowDialog(this) == DialogResult.OK)
             {
                 var r= await Commons.getPassword();
                 if (r.code == "0")
                 {
-                    if((string)r.data == conform.getPass()) 
+                    if((string)r.data == passDialog.getPass()) 
                     {
                         FrmSetting form = new FrmSetting();
                         form.Show();
@@ -778,12 +769,12 @@ namespace touch
 
         private void ucBillCode_Enter(object sender, EventArgs e)
         {
-            ((UCControlBase)(this.ucBillCode)).FillColor = System.Drawing.Color.Maroon;
+            this.ucBillCode.FillColor = System.Drawing.Color.Maroon;
         }
 
         private void ucBillCode_Leave(object sender, EventArgs e)
         {
-            ((UCControlBase)(this.ucBillCode)).FillColor = System.Drawing.Color.White;
+            this.ucBillCode.FillColor = System.Drawing.Color.White;
         }
 
     }
