@@ -41,42 +41,42 @@ namespace touch
         {
             FormDragger.Enabled = false;
             panelMain.Width = 527;
-            string ss = "";
-            string val = "";
+            string layout = "";
+            string caption = "";
             foreach (Control c in panelMain.Controls)
             {
-                val = "";
+                caption = "";
                 int width = 0;
                 if (c is UCTextBoxEx)
                 {
-                    val = ((UCTextBoxEx)c).LabInput;
-                    width = ((UCTextBoxEx)c).Width;
+                    caption = ((UCTextBoxEx)c).LabInput;
+                    width = c.Width;
                 }
                 else if (c is System.Windows.Forms.Label)
                 {
-                    val = ((System.Windows.Forms.Label)c).Text;
-                    width = ((System.Windows.Forms.Label)c).Width;
+                    caption = c.Text;
+                    width = c.Width;
                 }
                 else if (c is UCComboxGrid)
                 {
-                    val = ((UCComboxGrid)c).Name;
-                    width = ((UCComboxGrid)c).Width;
+                    caption = c.Name;
+                    width = c.Width;
                 }
                 else if (c is UCRadioButton)
                 {
-                    val = ((UCRadioButton)c).TextValue;
-                    width = ((UCRadioButton)c).Width;
+                    caption = ((UCRadioButton)c).TextValue;
+                    width = c.Width;
                 }
                 else if (c is UCBtnExt)
                 {
-                    val = ((UCBtnExt)c).BtnText;
-                    width = ((UCBtnExt)c).Width;
+                    caption = ((UCBtnExt)c).BtnText;
+                    width = c.Width;
                 }
                 if (c.Name == "button2" || c.Name == "cancelPositonBtn")
                     continue;
-                ss = ss + c.Name + "=" + c.Location.X + "," + c.Location.Y + "," + val + "," + width + "|";
+                layout = layout + c.Name + "=" + c.Location.X + "," + c.Location.Y + "," + caption + "," + width + "|";
             }
-            ini.writeIni("TOUCH", "InputPosition-checknet", ss);
+            ini.writeIni("TOUCH", "InputPosition-checknet", layout);
             if (HZH_Controls.Forms.FrmDialog.ShowDialog(this, "是否确定重启应用？", "重启应用") == DialogResult.OK)
             {
                 // Closing first saves what FormClosed saves (the column layouts).
@@ -86,39 +86,37 @@ namespace touch
         }
         void initPostion()
         {
-            string ss = ini.readIni("InputPosition-checknet");
-            int cnt = 0;
+            string layout = ini.readIni("InputPosition-checknet");
 
             foreach (Control c in panelMain.Controls)
             {
 
-                int p = ss.IndexOf(c.Name + "=");
+                int p = layout.IndexOf(c.Name + "=");
                 if (p < 0) continue;
-                string s1 = ss.Substring(p + (c.Name + "=").Length, ss.Length - (p + (c.Name + "=").Length));
-                string substr1 = s1.Substring(0, s1.IndexOf("|"));
-                if (substr1.Length > 1)
+                string rest = layout.Substring(p + (c.Name + "=").Length, layout.Length - (p + (c.Name + "=").Length));
+                string entry = rest.Substring(0, rest.IndexOf("|"));
+                if (entry.Length > 1)
                 {
-                    if (substr1.IndexOf("=") > 0) continue;
-                    string[] substrary1 = substr1.Split(',');
+                    if (entry.IndexOf("=") > 0) continue;
+                    string[] fields = entry.Split(',');
                     if (c is UCTextBoxEx)
                     {
-                        ((UCTextBoxEx)c).LabInput = substrary1[2];
-                        if (substrary1.Length > 3) ((UCTextBoxEx)c).Width = Convert.ToInt32(substrary1[3]);
+                        ((UCTextBoxEx)c).LabInput = fields[2];
+                        if (fields.Length > 3) c.Width = Convert.ToInt32(fields[3]);
                     }
                     else if (c is System.Windows.Forms.Label)
                     {
-                        ((System.Windows.Forms.Label)c).Text = substrary1[2];
+                        c.Text = fields[2];
                     }
                     else if (c is UCComboxGrid)
                     {
-                        if (substrary1.Length > 3) ((UCComboxGrid)c).Width = Convert.ToInt32(substrary1[3]) == 0 ? 429 : Convert.ToInt32(substrary1[3]);
+                        if (fields.Length > 3) c.Width = Convert.ToInt32(fields[3]) == 0 ? 429 : Convert.ToInt32(fields[3]);
                     }
                     else if (c is UCRadioButton)
                     {
-                        ((UCRadioButton)c).TextValue = substrary1[2];
+                        ((UCRadioButton)c).TextValue = fields[2];
                     }
-                    c.Location = new System.Drawing.Point(Convert.ToInt32(substrary1[0]), Convert.ToInt32(substrary1[1]));
-                    cnt++;
+                    c.Location = new System.Drawing.Point(Convert.ToInt32(fields[0]), Convert.ToInt32(fields[1]));
                 }
             }
         }
@@ -178,11 +176,10 @@ namespace touch
             m_back_thread.IsBackground = true;
             m_back_thread.Start();
 
-            Fenbao that = this;
-            that.InitAfterConstructor();
+            InitAfterConstructor();
             frmLoading.BackgroundWorkAction = () =>
             {
-                while (that.m_is_loading)
+                while (m_is_loading)
                 {
                     Thread.Sleep(100);
                 }
@@ -310,18 +307,18 @@ namespace touch
             }
         }
 
-        private void ucRemark_KeyboardClick(object sender, EventArgs e, string name3)
+        private void ucRemark_KeyboardClick(object sender, EventArgs e, string fieldName)
         {
 
             this.ucSelPanel.Visible = true;
             selPanelCheck.Visible = true;
             selPanelCheck.BringToFront();
-            createSelPanel(name3);
+            createSelPanel(fieldName);
         }
-        void selPanelBut_Click(object sender, EventArgs e, string name2)
+        void selPanelBut_Click(object sender, EventArgs e, string fieldName)
         {
 
-            Control c = this.panelMain.Controls[name2];
+            Control c = this.panelMain.Controls[fieldName];
             if (c is UCTextBoxEx)
             {
                 if (selPanelCheck.Checked)

@@ -24,47 +24,41 @@ namespace touch
             panelMain.Width = 527;
             string result = "";
 
-            string Name2 = "";
+            string caption = "";
             foreach (Control item in panelMain.Controls)
             {
-                Name2 = "";
+                caption = "";
                 int width = 0;
                     if(item is UCTextBoxEx)
                     {
-                        Name2 = ((UCTextBoxEx)item).LabInput;
-                    width= ((UCTextBoxEx)item).Width;
+                        caption = ((UCTextBoxEx)item).LabInput;
+                    width= item.Width;
                 }
                 else if (item is Label)
                 {
-                    Name2 = ((Label)item).Text;
-                    width = ((Label)item).Width;
+                    caption = item.Text;
+                    width = item.Width;
                 }
                 else if (item is UCComboxGrid)
                 {
-                    Name2 = ((UCComboxGrid)item).Name;
-                    width = ((UCComboxGrid)item).Width;
+                    caption = item.Name;
+                    width = item.Width;
                 }
                 else if (item is UCRadioButton)
                 {
-                    Name2 = ((UCRadioButton)item).TextValue;
-                    width = ((UCRadioButton)item).Width;
+                    caption = ((UCRadioButton)item).TextValue;
+                    width = item.Width;
                 }
                 else if (item is UCBtnExt)
                 {
-                    Name2 = ((UCBtnExt)item).BtnText;
-                    width = ((UCBtnExt)item).Width;
-                }
-                else
-                {
+                    caption = ((UCBtnExt)item).BtnText;
+                    width = item.Width;
                 }
 
                 // The save and reset buttons are left out of the layout string, so they keep their
                 // designer positions.
-                if (item.Name == "button2" || item.Name == "cancelPositonBtn")
-                {
-                }
-                else
-                    result += item.Name + "="+item.Location.X + "," + item.Location.Y+","+Name2+","+width+"|";
+                if (item.Name != "button2" && item.Name != "cancelPositonBtn")
+                    result += item.Name + "="+item.Location.X + "," + item.Location.Y+","+caption+","+width+"|";
             }
             // The layout is applied only by initPostion, so the restart prompt follows; declining
             // keeps the new layout unused until the next start.
@@ -79,53 +73,48 @@ namespace touch
 
     private void initPostion()
         {
-            string postionstr = ini.readIni("InputPosition-checknet");
-            int count = 0;
+            string layout = ini.readIni("InputPosition-checknet");
             foreach (Control item in panelMain.Controls)
             {
-                int findIndex = postionstr.IndexOf(item.Name+"=");
+                int findIndex = layout.IndexOf(item.Name+"=");
                 if (findIndex < 0)
                     continue;
                 // Slices from just after "Name=" to the end of the saved string, then cuts at the
                 // next "|", so the entry must end in "|" or Substring throws. IndexOf matches
                 // "Name=" anywhere, so a control whose name ends another control's name can pick
                 // up the wrong entry.
-                string s = postionstr.Substring(findIndex + (item.Name + "=").Length, postionstr.Length - (findIndex + (item.Name + "=").Length));
-                string postoinStr = s.Substring(0,s.IndexOf("|"));
-                if (postoinStr.Length > 1)
+                string rest = layout.Substring(findIndex + (item.Name + "=").Length, layout.Length - (findIndex + (item.Name + "=").Length));
+                string entry = rest.Substring(0,rest.IndexOf("|"));
+                if (entry.Length > 1)
                 {
                     // An "=" inside the slice means the match ran into a following entry, so the
                     // control is left where it is.
-                    if (postoinStr.IndexOf("=")>0)
+                    if (entry.IndexOf("=")>0)
                         continue;
                     // Each entry is "X,Y,caption,width", as written by button2_Click. Entries from
                     // before the width was stored have only three fields, which is why width is
                     // read only when arr.Length > 3.
-                    string[] arr = postoinStr.Split(',');
+                    string[] arr = entry.Split(',');
                     if(item is UCTextBoxEx)
                     {
                         ((UCTextBoxEx)item).LabInput = arr[2];
                         if (arr.Length > 3)
-                            ((UCTextBoxEx)item).Width = Convert.ToInt32(arr[3]);
+                            item.Width = Convert.ToInt32(arr[3]);
                     }
                     else if (item is Label)
                     {
-                        ((Label)item).Text = arr[2];
+                        item.Text = arr[2];
                     }
                     else if (item is UCComboxGrid)
                     {
                         if (arr.Length>3)
-                            ((UCComboxGrid)item).Width = Convert.ToInt32(arr[3])==0? 429 : Convert.ToInt32(arr[3]);
+                            item.Width = Convert.ToInt32(arr[3])==0? 429 : Convert.ToInt32(arr[3]);
                     }
                     else if (item is UCRadioButton)
                     {
                         ((UCRadioButton)item).TextValue = arr[2];
                     }
-                    else
-                    {
-                    }
                     item.Location = new Point(Convert.ToInt32(arr[0]), Convert.ToInt32(arr[1]));
-                    count++;
                 }
             }
         }
@@ -193,16 +182,15 @@ namespace touch
             m_back_thread.IsBackground = true;
             m_back_thread.Start();
 
-            Form1 that = this;
-            that.InitAfterConstructor();
+            InitAfterConstructor();
             // frmLoading waits until m_is_loading becomes false, so InitAfterConstructor or its
             // follow-up work must clear that flag or the loading dialog never closes.
             frmLoading.BackgroundWorkAction = delegate {
-                while (that.m_is_loading)
+                while (m_is_loading)
                 {
                     Thread.Sleep(100);
                 }
-                that.m_is_loading = false;
+                m_is_loading = false;
             };
             ThreadPool.QueueUserWorkItem(delegate (object state) {
                 FrmTestLoading.checkUpdate();
@@ -329,18 +317,18 @@ namespace touch
             }
         }
 
-        private void ucRemark_KeyboardClick(object sender, EventArgs e, String name3)
+        private void ucRemark_KeyboardClick(object sender, EventArgs e, String fieldName)
         {
             this.ucSelPanel.Visible = true;
             this.selPanelCheck.Visible = true;
             this.selPanelCheck.BringToFront();
             this.selPanelcloseBtn.BringToFront();
-            createSelPanel(name3);
+            createSelPanel(fieldName);
         }
 
-        private void selPanelBut_Click(object sender, EventArgs e, String name2)
+        private void selPanelBut_Click(object sender, EventArgs e, String fieldName)
         {
-            var c = panelMain.Controls[name2];
+            var c = panelMain.Controls[fieldName];
             if (c is UCTextBoxEx)
             {
                 // When the check box is ticked, the preset text is appended after a comma;
@@ -349,8 +337,6 @@ namespace touch
                     ((UCTextBoxEx)c).InputText += ","+((UCBtnExt)sender).BtnText;
                 else
                     ((UCTextBoxEx)c).InputText = ((UCBtnExt)sender).BtnText;
-            }
-            else {
             }
             this.ucSelPanel.Visible = false;
         }
