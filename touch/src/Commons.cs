@@ -37,12 +37,12 @@ namespace touch
         {
 
             Result result = await AsyncRequestWebAPI2("", baseUrl + "touch/itemListQuery?type=-1&query=" + Uri.EscapeDataString(data));
-            System.Collections.Generic.List<Item> bills = new System.Collections.Generic.List<Item>();
+            System.Collections.Generic.List<Item> items = new System.Collections.Generic.List<Item>();
             if (result.code == "0")
             {
-                bills = Newtonsoft.Json.JsonConvert.DeserializeObject<System.Collections.Generic.List<Item>>(result.data.ToString());
+                items = Newtonsoft.Json.JsonConvert.DeserializeObject<System.Collections.Generic.List<Item>>(result.data.ToString());
             }
-            return bills;
+            return items;
         }
         /// <summary>
         /// 获取检货方式
@@ -99,12 +99,12 @@ namespace touch
         {
 
             Result result = await AsyncRequestWebAPI2("", baseUrl + "touch/getBillDetail?billid=" + billid);
-            System.Collections.Generic.List<BillDetail> bills = new System.Collections.Generic.List<BillDetail>();
+            System.Collections.Generic.List<BillDetail> details = new System.Collections.Generic.List<BillDetail>();
             if (result.code == "0")
             {
-                bills = Newtonsoft.Json.JsonConvert.DeserializeObject<System.Collections.Generic.List<BillDetail>>(result.data.ToString());
+                details = Newtonsoft.Json.JsonConvert.DeserializeObject<System.Collections.Generic.List<BillDetail>>(result.data.ToString());
             }
-            return bills;
+            return details;
         }
 
         /// <summary>
@@ -113,9 +113,9 @@ namespace touch
         public static async Task<Result> queryCheckbyBag(string billcode, string bag, string taskno, string bdate, string edate, string machineid)
         {
             System.Collections.Specialized.NameValueCollection postValues = new System.Collections.Specialized.NameValueCollection();
-            postValues.Add("billcode", Convert.ToString(billcode));
-            postValues.Add("bag", Convert.ToString(bag));
-            postValues.Add("taskno", Convert.ToString(taskno));
+            postValues.Add("billcode", billcode);
+            postValues.Add("bag", bag);
+            postValues.Add("taskno", taskno);
             postValues.Add("machineid", machineid);
             postValues.Add("bdate", bdate);
             postValues.Add("edate", edate);
@@ -130,10 +130,10 @@ namespace touch
         public static async Task<Result> queryCheck(string billcode, string taskno, string id, string itemname, string bdate, string edate, string machineid)
         {
             System.Collections.Specialized.NameValueCollection postValues = new System.Collections.Specialized.NameValueCollection();
-            postValues.Add("taskno", Convert.ToString(taskno));
-            postValues.Add("billcode", Convert.ToString(billcode));
-            postValues.Add("id", Convert.ToString(id));
-            postValues.Add("itemname", Convert.ToString(itemname));
+            postValues.Add("taskno", taskno);
+            postValues.Add("billcode", billcode);
+            postValues.Add("id", id);
+            postValues.Add("itemname", itemname);
             postValues.Add("bdate", bdate);
             postValues.Add("edate", edate);
             postValues.Add("machineid", machineid);
@@ -149,7 +149,7 @@ namespace touch
         {
             System.Collections.Specialized.NameValueCollection postValues = new System.Collections.Specialized.NameValueCollection();
             postValues.Add("billdetailid", Convert.ToString(billdetailid));
-            postValues.Add("taskno", Convert.ToString(taskno));
+            postValues.Add("taskno", taskno);
 
             Result result = await AsyncRequestWebAPI(postValues, baseUrl + "touch/querySumCheck");
             return result;
@@ -186,7 +186,7 @@ namespace touch
         public static async Task<Result> getPassword()
         {
             System.Collections.Specialized.NameValueCollection postValues = new System.Collections.Specialized.NameValueCollection();
-            postValues.Add("id", Convert.ToString("pass"));
+            postValues.Add("id", "pass");
 
             Result result = await AsyncRequestWebAPI(postValues, baseUrl + "touch/getCheckPassword");
             return result;
@@ -208,7 +208,7 @@ namespace touch
             {
                 PrintFile file = Newtonsoft.Json.JsonConvert.DeserializeObject<PrintFile>(result.data.ToString());
                 postValues.Add("id", Convert.ToString(file.id));
-                postValues.Add("filename", Convert.ToString(file.filename));
+                postValues.Add("filename", file.filename);
 
                 Result result1 = await Task.Run(delegate { return downloadfile(postValues, baseUrl + "data/file/downloadBillfile"); });
                 result.data = result1.data;
@@ -347,8 +347,7 @@ namespace touch
                 wc.Headers.Add("Content-Type", "application/json;charset=utf-8");
                 wc.Headers.Add("workid", ini.readIni("workid", ""));
                 resultValue = wc.UploadString(url, "POST", sendData);
-                Result tmp = (Result)Newtonsoft.Json.JsonConvert.DeserializeObject<Result>(resultValue);
-                return tmp;
+                return Newtonsoft.Json.JsonConvert.DeserializeObject<Result>(resultValue);
             }
             catch (Exception ex)
             {
@@ -374,8 +373,7 @@ namespace touch
                 byte[] responseData = wc.UploadValues(uri, sendData);
                 resultValue = Encoding.UTF8.GetString(responseData);
                 Console.WriteLine(resultValue);
-                Result tmp = (Result)Newtonsoft.Json.JsonConvert.DeserializeObject<Result>(resultValue);
-                return tmp;
+                return Newtonsoft.Json.JsonConvert.DeserializeObject<Result>(resultValue);
             }
             catch (Exception ex)
             {
@@ -388,13 +386,11 @@ namespace touch
         {
             try
             {
-                string resultValue = "";
                 WebClient wc = new WebClient();
                 var uri = new Uri(url);
 
                 byte[] responseData = wc.UploadValues(uri, sendData);
                 string file = Environment.CurrentDirectory + "\\打印\\唛头\\" + sendData.GetValues("filename")[0] + ".grf";
-                string fileName = System.IO.Path.GetFileName(file);
 
                 using (FileStream fs = new FileStream(file, FileMode.Create, FileAccess.ReadWrite, FileShare.ReadWrite))
                 {
@@ -422,7 +418,7 @@ namespace touch
             try
             {
                 DataRow dr = dt.NewRow();
-                foreach (JProperty aPair in ((JToken)json).Children())
+                foreach (JProperty aPair in json.Children())
                 {
                     dt.Columns.Add(aPair.Name);
                     dr[aPair.Name] = aPair.Value;
@@ -528,7 +524,7 @@ namespace touch
         {
             try
             {
-                Result result = await Task.Run(delegate { Result r = RequestWebAPI2(sendData, url); return r; });
+                Result result = await Task.Run(delegate { return RequestWebAPI2(sendData, url); });
                 return result;
             }
             catch (Exception ex)
